@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using SpriteSheetRuntime;
+using Core;
+using Tweaker;
+using  DLCLib; 
+
+namespace GameStateManagement
+{
+    /// <summary>
+    /// Message box whose text is replaced on each tick by the OnTick handlers. It accepts itself
+    /// once the countdown ends.
+    /// </summary>
+    public class ReconnectingScreen : MessageBoxScreen
+    {
+        protected InterpolatorCollection interpolators;
+
+        public delegate string GetMessageForTick( int tickNum );
+        GetMessageForTick dl;
+        public event GetMessageForTick OnTick
+        {
+
+            add
+            {
+                // Retries until no other thread has changed dl between the read and the swap, so
+                // concurrent subscribers are never lost.
+                GetMessageForTick l, c;
+                do
+                {
+                    l = dl;
+                    c = (GetMessageForTick)Delegate.Combine(l, value);
+                } while (System.Threading.Interlocked.CompareExchange<GetMessageForTick>(ref (dl), c, l) != l);
+            }
+
+            remove
+            {
+                GetMessageForTick l, c;
+                do
+                {
+                    l = dl;
+                    c = (GetMessageForTick)Delegate.Remove(l, value);
+                } while (System.Threading.Interlocked.CompareExchange<GetMessageForTick>(ref (dl), c, l) != l);
+            }
+        }
+
+
+        /// <summary>
+        /// Read only in LoadContent, so changing it afterwards does not affect a countdown already
+        /// created.
+        /// </summary>
+        public float TotalTime = 10.0f;
+        protected int numTicks;
+
+        public ReconnectingScreen(string message, int numTicks ) : base(message)
+        {
+            interpolators = new InterpolatorCollection();
+            this.numTicks = numTicks;
+            // One frame at 60 fps, so the box closes almost at once when the countdown accepts it.
+            TransitionOffTime = TimeSpan.FromSeconds(1 / 60.0 );
+        }
+
+        public override void LoadContent()
+        {
+            base.LoadContent();
+
+            inputPanel.Visible = false;
+
+            interpolators.Create(numTicks, 0.0f, TotalTime, (step) =>
+                {
+                    // With several handlers, the multicast call returns only the last handler's
+                    // string.
+                    if (dl != null)
+                        SetData( dl((int)step.Value) );
+                    container.Layout();
+                },
+                (end) =>
+                {
+                    // Reaching the end counts as an accept by the controlling player, with no
+                    // input needed.
+                    OnAccept(ScreenManager.Instance.GetControllingPlayer().Value);
+                });
+        }
+
+        public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
+        {
+            base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
+            float dt = (float)gameTime.ElapsedGameTime.TotalSeconds;
+
+            interpolators.Update(dt);
+        }
+    }
+}

@@ -1,0 +1,30 @@
+/// <summary>
+/// Custom EventArgs which includes the PlayerIndex which raised the event.
+/// </summary>
+
+using System;
+using Microsoft.Xna.Framework;
+
+namespace Tweaker
+{
+	/// <summary>
+	/// Carries the index of the player whose input raised an event.
+	/// </summary>
+	public class PlayerIndexEventArgs : EventArgs
+	{
+		private PlayerIndex playerIndex;
+
+		public PlayerIndexEventArgs(PlayerIndex playerIndex)
+		{
+			this.playerIndex = playerIndex;
+		}
+
+		public PlayerIndex PlayerIndex
+		{
+			get
+			{
+				return this.playerIndex;
+			}
+		}
+	}
+}
