@@ -7,7 +7,7 @@
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using Tweaker.Extensions;
+using Core.Extensions;
 
 namespace Tweaker
 {
@@ -136,7 +136,7 @@ namespace Tweaker
 
         int i = (int)playerIndex;
 
-        // IsButtonDown comes from Tweaker.Extensions and is given the analog tolerance, so stick
+        // IsButtonDown comes from Core.Extensions and is given the analog tolerance, so stick
         // directions count as buttons.
         return (CurrentGamePadStates[i].IsButtonDown(button, ANALOG_TOLERANCE)
                 && (!newButtonPressOnly || !LastGamePadStates[i].IsButtonDown(button, ANALOG_TOLERANCE)));

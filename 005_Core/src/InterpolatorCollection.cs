@@ -38,9 +38,9 @@ namespace Core
         /// <summary>
         /// This creates a new interpolator for you to use.
         /// </summary>
-        public Interpolator Create(float start, float end, float length, Action<Interpolator> step, Action<Interpolator> completed)
+        public Interpolator Create(float fromValue, float toValue, float duration, Action<Interpolator> onStep, Action<Interpolator> onComplete)
         {
-            return this.Create(start, end, length, InterpolatorScales.Linear, step, completed);
+            return this.Create(fromValue, toValue, duration, InterpolatorScales.Linear, onStep, onComplete);
         }
 
         /// <summary>

@@ -14,6 +14,12 @@ namespace Core
         protected int updateOrder;
 
         /// <summary>
+        /// Set by the start-up code. The trial state always comes from Guide.IsTrialMode, so this
+        /// never turns the trial on or off.
+        /// </summary>
+        public static bool SimulateTrialOnWindows { get; set; }
+
+        /// <summary>
         /// A delegate which is invoked whenever the player
         /// switches from trial mode to full mode.
         /// </summary>

@@ -100,7 +100,7 @@ namespace DLCLib
 
         protected void RebuildMenu()
         {
-            DLCControlsMode mode = DLCSaveManager.Instance.UserSettings.ControlsMode;
+            Core.Input.ControlsModeEnum mode = DLCSaveManager.Instance.UserSettings.ControlsMode;
             bool isHD = Singleton<RenderManager>.Instance.IsHiDef;
 
             // dlcMenuEntries must be filled before AddEntry, because GetHorizontalPad divides by

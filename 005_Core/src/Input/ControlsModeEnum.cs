@@ -5,7 +5,7 @@ namespace Core.Input
     /// </summary>
     public enum ControlsModeEnum
     {
-        Keyboard = 0,
-        Gamepad = 1
+        USEKEYBOARD = 0,
+        USEGAMEPAD = 1
     }
 }

@@ -30,6 +30,10 @@ namespace Core.Input
 		/// </summary>
 		public readonly KeyboardState[] CurrentKeyboardStates;
 		/// <summary>
+		/// The keyboard is the same for every player, so this is the first player's state.
+		/// </summary>
+		public KeyboardState CurrentKeyboardState { get { return CurrentKeyboardStates[0]; } }
+		/// <summary>
 		/// Gets the gamepad states the current ones to reference.
 		/// </summary>
 		public readonly GamePadState[] CurrentGamePadStates;
