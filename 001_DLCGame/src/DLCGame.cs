@@ -309,7 +309,7 @@ namespace DLCGame
         /// <summary>
         /// Steam is shut down here, pairing with SteamUtil.Init in Main.
         /// </summary>
-        protected override void OnExiting(object sender, EventArgs args)
+        protected override void OnExiting(object sender, ExitingEventArgs args)
         {
             SteamUtil.Shutdown();
             base.OnExiting(sender, args);

@@ -87,6 +87,16 @@ namespace EasyStorage
 			}
 		}
 
+		public bool FileExists(string containerName, string fileName)
+		{
+			return File.Exists(GetPath(containerName, fileName));
+		}
+
+		public void Delete(string containerName, string fileName)
+		{
+			File.Delete(GetPath(containerName, fileName));
+		}
+
 		protected string GetPath(string containerName, string fileName)
 		{
 			if (!IsReady)

@@ -6,7 +6,6 @@ using DLCLib.HUD;
 using DLCLib.Input;
 using DLCLib.Save;
 using DLCLib.Screens;
-using DLCLib.Screens._360;
 using GameStateManagement;
 using HUD;
 using Microsoft.Xna.Framework;

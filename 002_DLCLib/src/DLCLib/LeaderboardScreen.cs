@@ -12,6 +12,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Tweaker;
+using PlayerIndexEventArgs = GameStateManagement.PlayerIndexEventArgs;
 
 namespace DLCLib
 {
@@ -143,9 +144,9 @@ namespace DLCLib
 			backEntry = HUDUtil.CreateDLCMenuEntry(ScreenManager.FontNormal, "Back", 11, this);
             backEntry.Selected += BackMenuEntrySelected;
 			
-			campaignNameText = HUDUtil.CreateText(DLCScreenManager.Instance.FontHuge);
-			leaderboardTypeText = HUDUtil.CreateText(DLCScreenManager.Instance.FontLarge);
-			leaderboardFilterText = HUDUtil.CreateText(DLCScreenManager.Instance.FontNormal);
+			campaignNameText = HUDUtil.CreateText(DLCScreenManager.Instance.FontHuge, 1);
+			leaderboardTypeText = HUDUtil.CreateText(DLCScreenManager.Instance.FontLarge, 1);
+			leaderboardFilterText = HUDUtil.CreateText(DLCScreenManager.Instance.FontNormal, 1);
 			
 			headerContainer = new HUDStackContainer(new Vector2(800f, 110f), true);
 			headerContainer.Tint = ColorUtil.DLCPackDescriptionText;

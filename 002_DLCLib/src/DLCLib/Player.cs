@@ -13,7 +13,6 @@ using DLCLib.World;
 using DLCLib.World.Props;
 using DLCLib.Input;
 using DLCLib.Scripts.LFOD;
-using DLCLib.Scripts.MistressKnowsBest;
 using DLCLib.Campaigns;
 using Tweaker;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using Commands = Core.Input.Commands;
 
 using Core;
 using Core.Input;
@@ -23,7 +22,6 @@ using DLCLib.Physics;
 using DLCLib.World;
 using DLCLib.World.Props;
 using DLCLib.Save;
-using DLCLib.Debug;
 
 using TiledLib;
 
@@ -491,6 +489,7 @@ namespace DLCLib
             // must be constructed before this call; the saved position is applied later by
             // TeleportPlayerToSavedPosition.
             locatorManager.GetPosition("spawn", out position);
+            SetPauseCamPosition(position);
             thePlayer = new Player(position);
             thePlayer.LoadContent();
             AddToScene(thePlayer);
@@ -955,7 +954,7 @@ namespace DLCLib
         /// Simulate moving the player.
         /// </summary>
         /// <param name="input"></param>
-        internal void HandleInput(InputState input, PlayerIndex playerIndex)
+        internal void HandleInput(Core.Input.InputState input, PlayerIndex playerIndex)
         {
             int playerValue = (int)playerIndex;
 

@@ -54,7 +54,7 @@ namespace DLCLib
       List<Keys> validKeys = new List<Keys>() { Keys.Space, Keys.Enter, Keys.Escape };
       List<InputAction> validCommands = new List<InputAction>() { InputAction.Action, InputAction.Jump };
       EnableInput(new MenuInput(validButtons, validKeys, validCommands,
-        "Select", BackSelected));
+        "Select", BackSelected), null, null);
       // The input hint panel is hidden and the picture alone fills the center.
       inputPanel.Visible = false;
 

@@ -7,9 +7,7 @@ using Microsoft.Xna.Framework.Input;
 
 using DLCLib.Screens;
 
-using Core.Graphics;
 using Core.Input;
-using Core.Screens;
 using HUD;
 using DLCLib.Input;
 

@@ -353,7 +353,7 @@ namespace GameStateManagement
                 DLCScreenManager.Instance.StartNewGame();
                 // reset the stopwatch and keep the visibility the same as before it was cleared
                 StopwatchComponent.Instance.Reset(time);
-                AwardmentManager.Instance.SetAllAwardmentStates(new List<SaveData.AwardmentSaveData>() { new SaveData.AwardmentSaveData() { Name = "finishedgame", State = AwardmentDataTypes.AwardmentState.Complete } });
+                AwardmentManager.Instance.SetAllAwardmentStates(new List<SaveData.AwardmentSaveData>() { new SaveData.AwardmentSaveData() { Name = "finishedgame", State = AwardmentDataTypes.AwardmentState.Awarded } });
 
             });
         }

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Input;
 using Core;
 using Core.Input;
 using DLCLib;
-using DLCLib.World.Levels;
 using DLCLib.Audio;
 using DLCLib.Screens;
 using DLCLib.DLC;

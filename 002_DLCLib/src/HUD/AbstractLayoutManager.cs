@@ -69,5 +69,18 @@ namespace HUD
         public abstract void ClearElements();
 
         public abstract void Layout();
+
+        /// <summary>
+        /// Start of an element along one axis. A margin is a fraction of the length and counts
+        /// inward from the far edge when the element is aligned to it.
+        /// </summary>
+        protected static float Align(Alignment type, Alignment far, Alignment center, float start, float length, float size, float margin)
+        {
+            if ((type & far) != 0)
+                return start + length - size - margin * length;
+            if ((type & center) != 0)
+                return start + (length - size) / 2 + margin * length;
+            return start + margin * length;
+        }
     }
 }

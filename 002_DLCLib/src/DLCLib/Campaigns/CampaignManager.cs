@@ -3,10 +3,7 @@ using System.IO;
 using Microsoft.Xna.Framework.Content;
 
 using Core;
-using DLCLib.Cinematics;
 
-using DLCLib.Campaigns.DLCQuest;
-using DLCLib.Campaigns.LFOD;
 using HUD;
 
  

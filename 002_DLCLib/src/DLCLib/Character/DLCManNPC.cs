@@ -1,5 +1,5 @@
 using Microsoft.Xna.Framework;
-using DLCLib.Awardments;
+using Awardments;
 
 namespace DLCLib.Character
 {

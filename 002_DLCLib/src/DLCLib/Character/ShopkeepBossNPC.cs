@@ -2,7 +2,7 @@ using DLCLib.Audio;
 using DLCLib.Physics;
 using DLCLib.AI;
 using DLCLib.Character;
-using DLCLib.Core;
+using Core;
 using DLCLib.DLC;
 using Microsoft.Xna.Framework;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Core;
 using DLCLib;
-using Core.Shapes;
 using DLCLib.Conversation;
 using Core.Render;
 using DLCLib.Input;

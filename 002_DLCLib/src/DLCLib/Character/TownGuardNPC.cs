@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
 using Core;
-using DLCLib.StateManager;
 using DLCLib.Conversation;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework;
-using CustomLevelEditor;
 using DLCLib.Audio;
 
 namespace DLCLib.Character

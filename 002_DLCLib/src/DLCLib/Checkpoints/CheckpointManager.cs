@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Core;
 using DLCLib;
-using CustomLevelEditor;
 using DLCLib.DLC;
 using DLCLib.World.Props;
 using Microsoft.Xna.Framework;

@@ -6,7 +6,6 @@ using DLCLib.Character;
 using DLCLib.Effects;
 using DLCLib.NIS;
 using DLCLib.Screens;
-using DLCLib.Sprites;
 using DLCLib.World;
 using DLCLib.World.Props;
 using DLCLib.DLC;

@@ -4,7 +4,7 @@ using System.IO;
 using System.Collections.Generic;
 using Core;
 using DLCLib.Campaigns;
-using DLCLib.Save.SaveData;
+using static DLCLib.Save.SaveData;
 using DLCLib.Audio;
 using GameStateManagement;
 using Microsoft.Xna.Framework;

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 
-using Chronometric;
 using Core;
 using DLCDataTypes;
 using DLCLib.HUD;

@@ -1,6 +1,6 @@
 using Core;
 using DLCLib.DLC;
-using Graph;
+using SpriteSheetRuntime;
 using HUD;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -5,7 +5,6 @@ using HUD;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Core;
-using HUD.Interface;
 
 namespace DLCLib.HUD
 {

@@ -114,16 +114,16 @@ namespace DLCLib.NIS
         {
             NISScript nis;
             scripts.TryGetValue(name, out nis);
+            onCompleteAction = onComplete;
             if (nis != null)
             {
                 state = NISStateEnum.Playing;
                 currentNIS = nis;
-                onCompleteAction = onComplete;
                 currentNIS.StartScript(SceneManager.Instance.CurrentScene);
             }
             else
             {
-                // An unknown name is logged and the manager goes to Stopped instead of throwing.
+                // An unknown name is logged and completes at once, instead of throwing.
                 Console.WriteLine("Could not find script: "+name);
                 Complete();
             }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DLCLib.Audio;
 using DLCLib.DLC;
 using DLCLib.World;
-using DLCLib.World.Levels;
 using AwardmentDataTypes;
 using DLCDataTypes;
 

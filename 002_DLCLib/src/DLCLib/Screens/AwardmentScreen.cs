@@ -8,10 +8,8 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Core;
-using Core.Graphics;
 using Core.Input;
 using Core.Render;
-using DLCLib.Graphics;
 using DLCLib.HUD;
 using DLCLib.Input;
 using HUD;
@@ -332,7 +330,7 @@ namespace DLCLib.Screens
                     detailName.Append(a.Data.DisplayName);
                     desc = TextUtil.FitStringToWidth(detailDescription.Font, a.Data.LockedDescription, detailDescription.Size.X);
                     break;
-                case AwardmentDataTypes.AwardmentState.Unlocked:
+                case AwardmentDataTypes.AwardmentState.Awarded:
                     detailName.Append(a.Data.DisplayName);
                     desc = TextUtil.FitStringToWidth(detailDescription.Font, a.Data.UnlockedDescription, detailDescription.Size.X);
                     break;

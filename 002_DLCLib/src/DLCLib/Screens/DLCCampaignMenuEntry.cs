@@ -56,7 +56,7 @@ namespace DLCLib.Screens
             campaignDescription.Tint = DLCLib.HUD.ColorUtil.DLCPackNameSelectedText;
             campaignDescription.HasTextDropShadow = true;
             campaignDescription.TextDropShadowColor = DLCLib.HUD.ColorUtil.DLCPackNameSelectedTextShadow;
-            textContainer = new HUDStackContainer(new Vector2(TEXT_SIZE, 140f), isColumn: true);
+            textContainer = new HUDStackContainer(new Vector2(TEXT_SIZE, 140f), stackVertically: true);
 
             AddElement(campaignIcon, new AlignmentConstraints() { AlignmentType = Alignment.CenterLeft, HorizontalPad = 5f, AllowOutsideSafeArea = true });
             textContainer.AddElement(campaignName, new AlignmentConstraints() { AlignmentType = Alignment.Left });

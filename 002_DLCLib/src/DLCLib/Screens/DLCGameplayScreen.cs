@@ -49,7 +49,7 @@ namespace DLCLib.Screens
 		/// Lets the game respond to player input. Unlike the Update method,
 		/// this will only be called when the gameplay screen is active.
 		/// </summary>
-		public override void HandleInput(InputState input)
+		public override void HandleInput(Core.Input.InputState input)
 		{
 			base.HandleInput(input);
 

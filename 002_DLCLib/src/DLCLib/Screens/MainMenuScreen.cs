@@ -11,6 +11,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using GameStateManagement;
 using Tweaker;
+using PlayerIndexEventArgs = GameStateManagement.PlayerIndexEventArgs;
 using SpriteSheetRuntime;
 using DLCLib.Render;
 using Awardments;
@@ -18,6 +19,7 @@ using System.Reflection;
 using DLCLib.Save;
 using DLCLib.Audio;
 using DLCLib.Input;
+using DLCLib.Campaigns;
 
 namespace DLCLib.Screens
 {
@@ -116,7 +118,7 @@ namespace DLCLib.Screens
             quitWithoutSavingEntry = HUDUtil.CreateDLCMenuEntry(DLCScreenManager.Instance.FontNormal, QuitWithoutSavingString, 100, this);
             quitWithoutSavingEntry.Selected += quitWithoutSavingEntry_Selected;
 
-            entryContainer = new HUDStackContainer(new Vector2(800f, 300f), isVertical: true);
+            entryContainer = new HUDStackContainer(new Vector2(800f, 300f), stackVertically: true);
 
             SetupEntries();
 
@@ -136,7 +138,7 @@ namespace DLCLib.Screens
             MoveSceneCamera();
 
             // mouse visible
-            ScreenManager.SetMouseVisibility(visible: false);
+            ScreenManager.SetMouseVisibility(enabled: false);
         }
 
         private void MoveSceneCamera()

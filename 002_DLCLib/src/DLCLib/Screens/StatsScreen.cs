@@ -287,7 +287,7 @@ namespace DLCLib.Screens
 			Dictionary<string, Awardment> awardments = AwardmentManager.Instance.Awardments;
 			foreach (Awardment awardment in awardments.Values)
 			{
-				if (awardment.State == AwardmentDataTypes.AwardmentState.Completed)
+				if (awardment.State == AwardmentDataTypes.AwardmentState.Awarded)
 					count++;
 			}
 

@@ -6,7 +6,6 @@ using DLCLib.Audio;
 using DLCLib.DLC;
 using DLCLib.HUD;
 using DLCLib.Input;
-using DLCTypes;
 using GameStateManagement;
 using HUD;
 using Microsoft.Xna.Framework;

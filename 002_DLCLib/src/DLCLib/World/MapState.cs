@@ -5,8 +5,7 @@ using System.Linq;
 
 using DLCLib.World.Props;
 using DLCLib.Character;
-using DLCLib.Awardments;
-using DLCLib.DLCFlags;
+using Awardments;
 
 namespace DLCLib.World
 {

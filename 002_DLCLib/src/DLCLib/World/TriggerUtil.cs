@@ -15,7 +15,7 @@ using DLCLib.Scripts.LFOD;
 using DLCLib.Screens;
 using DLCLib.Input;
 using Awardments;
-using DLCLib.Scripts.Jumble;
+using PlayerIndexEventArgs = GameStateManagement.PlayerIndexEventArgs;
 
 namespace DLCLib.World
 {
@@ -46,7 +46,7 @@ namespace DLCLib.World
         {
             Scene scene = SceneManager.Instance.CurrentScene;
             Vector2 dest;
-            if (DLCManager.Instance.IsPurchased("map"))
+            if (DLCManager.Instance.IsPurchased("map", false))
             {
                 scene.LocatorManager.GetPosition("map_teleport_player_dest", out dest);
 
@@ -111,12 +111,12 @@ namespace DLCLib.World
             // Disabled first so only one ending can be started from this volume.
             volume.Enabled = false;
             Console.WriteLine("End game!");
-            if (DLCManager.Instance.IsPurchased("realending"))
+            if (DLCManager.Instance.IsPurchased("realending", false))
             {
                 Console.WriteLine("Player has Real Ending pack, play an ending");
                 // With the real ending pack, owning horse armor decides between the good and bad
                 // ending; without it the fake ending plays whatever else is owned.
-                if (DLCManager.Instance.IsPurchased("horsearmor"))
+                if (DLCManager.Instance.IsPurchased("horsearmor", false))
                 {
                     // Play the good ending
                     if (end_the_game)
@@ -146,7 +146,7 @@ namespace DLCLib.World
         {
             Scene scene = SceneManager.Instance.CurrentScene;
             Vector2 dest;
-            if (DLCManager.Instance.IsPurchased("nightmap"))
+            if (DLCManager.Instance.IsPurchased("nightmap", false))
             {
                 scene.LocatorManager.GetPosition("nightmap_teleport_player_dest", out dest);
 
@@ -251,7 +251,7 @@ namespace DLCLib.World
             if (!SceneManager.Instance.CurrentScene.EventList.Contains(ROY_TRIGGERED_STR))
             {
                 SceneManager.Instance.CurrentScene.AddEvent(ROY_TRIGGERED_STR);
-                SceneManager.Instance.CurrentScene.NISManager.Play("roy_spikes");
+                SceneManager.Instance.CurrentScene.NISManager.Play("roy_spikes", null);
             }
         }
 

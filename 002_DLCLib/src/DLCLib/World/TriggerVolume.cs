@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Tweaker;
 using DLCLib.Input;
-using DLCLib.Sensor;
 using System.Reflection;
 using DLCLib.Physics;
 

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Core;
 using DLCLib.Scripts.LFOD;
-using DLCLib.Scripts.DLCQ;
 using DLCLib.DLC;
 using DLCLib.Audio;
 

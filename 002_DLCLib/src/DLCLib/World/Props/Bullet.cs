@@ -108,7 +108,7 @@ namespace DLCLib.World.Props
 					Player tmp = (Player)objB.Entity;
 					if(tmp.IsAlive) {
 						shouldExpire = true;
-						tmp.Die(cause:this);
+						tmp.Die(this);
 					}
 				}
 

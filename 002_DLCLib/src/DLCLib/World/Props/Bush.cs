@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using SpriteSheetRuntime;
-using DLCLib.Leveling.Collisions;
 using DLCLib.Physics;
 using DLCLib.Render;
 

@@ -5,8 +5,6 @@ using DLCLib;
 using Core;
 using Core.Render;
 using DLCLib.Render;
-using Core.Geom;
-using Core.Cutscene;
 using DLCLib.DLC;
 
 

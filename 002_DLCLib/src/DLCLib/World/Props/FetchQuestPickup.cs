@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Core.Geom;
 using Core.Render;
 using Core;
 using DLCLib.Physics;
-using Core.Cutscene;
 using DLCLib.Render;
-using DLCLib.Collectibles;
 
 /// <summary>
 /// A GoldCoin, but for DubConPools's fetchquest.

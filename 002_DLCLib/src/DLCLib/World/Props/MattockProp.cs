@@ -8,10 +8,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System.Collections.Generic;
 using DLCLib.Audio;
-using DLCLib.World.Camera;
 using DLCLib.Screens;
 using DLCLib.Input;
-using DLC.Data;
 
 namespace DLCLib.World.Props
 {

@@ -6,8 +6,6 @@ using DLCLib;
 using Core;
 using Core.Render;
 using DLCLib.Render;
-using Core.Geom;
-using Core.Cutscene;
 using DLCLib.Character;
 
 /// <summary>
@@ -38,7 +36,7 @@ namespace DLCLib.World.Props
 
         public override void LoadContent()
         {
-            SpriteSheetRuntime.SpriteSheet ss = CurrentScene.AssetManager.BaseObjectSpriteSheet;
+            SpriteSheetRuntime.SpriteSheet ss = SceneManager.Instance.CurrentScene.AssetManager.BaseObjectSpriteSheet;
             defaultAnimation = new Animation(ss.Texture, new List<Rectangle>()
             {
                 ss.SourceRectangle("spike_0"),
