@@ -14,7 +14,8 @@ namespace DLCGame.Tests
     /// packs, and the cutscenes and conversations with everything they name. Needs a window
     /// (xvfb-run) and the content beside the tests.
     /// </summary>
-    public class ContentTests : IClassFixture<GameplayFixture>
+    [Collection("Program")]
+    public class ContentTests
     {
         private static readonly Dictionary<string, string[]> LocatorsTheCodeReads = new Dictionary<string, string[]>
         {
@@ -22,9 +23,9 @@ namespace DLCGame.Tests
             { "lfod", new[] { "spawn", "loc_npc_holding", "loc_dlc_colored_text", "loc_fetch_supplies", "loc_dlc_dlcman", "loc_bf_camera", "loc_bf_shopkeep_attack", "loc_bf_shopkeep_gloat", "loc_bf_target_0", "loc_bf_target_9" } },
         };
 
-        private readonly GameplayFixture fixture;
+        private readonly ProgramFixture fixture;
 
-        public ContentTests(GameplayFixture fixture)
+        public ContentTests(ProgramFixture fixture)
         {
             this.fixture = fixture;
         }

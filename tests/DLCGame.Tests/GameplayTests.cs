@@ -15,56 +15,16 @@ using Xunit;
 
 namespace DLCGame.Tests
 {
-    /// <summary>
-    /// The game started as Program starts it, with the dlcquest campaign loaded as the campaign
-    /// menu loads it. Needs a window (xvfb-run) and the content. One game serves every fixture:
-    /// it is never disposed, as audio cannot start again in the same process after a game ends.
-    /// </summary>
-    public sealed class GameplayFixture : IDisposable
+    [Collection("Program")]
+    public class GameplayTests
     {
-        private static global::DLCGame.DLCGame game;
-        private readonly TempSaveFolder saveFolder = new TempSaveFolder();
+        private readonly ProgramFixture fixture;
 
-        public GameplayFixture()
-        {
-            if (game == null)
-            {
-                game = new global::DLCGame.DLCGame();
-                DLCLib.SteamUtil.Init();
-                game.RunOneFrame();
-            }
-            CampaignManager.Instance.SetCampaign("dlcquest");
-            CampaignManager.Instance.LoadCampaign();
-        }
-
-        /// <summary>
-        /// A new game with no save, under the gameplay screen alone, as the campaign menu starts
-        /// it: packs reset and the world built again.
-        /// </summary>
-        public Scene NewGame()
-        {
-            DLCSaveManager.Instance.LoadGameData();
-            foreach (GameScreen screen in DLCScreenManager.Instance.GetScreens())
-            {
-                DLCScreenManager.Instance.RemoveScreen(screen);
-            }
-            DLCScreenManager.Instance.AddScreen(new DLCGameplayScreen(), PlayerIndex.One);
-            return SceneManager.Instance.CurrentScene;
-        }
-
-        public void Dispose()
-        {
-            saveFolder.Dispose();
-        }
-    }
-
-    public class GameplayTests : IClassFixture<GameplayFixture>
-    {
-        private readonly GameplayFixture fixture;
-
-        public GameplayTests(GameplayFixture fixture)
+        public GameplayTests(ProgramFixture fixture)
         {
             this.fixture = fixture;
+            CampaignManager.Instance.SetCampaign("dlcquest");
+            CampaignManager.Instance.LoadCampaign();
         }
 
         /// <summary>

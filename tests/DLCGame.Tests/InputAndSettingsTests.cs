@@ -99,6 +99,8 @@ namespace DLCGame.Tests
     {
         public string Path { get; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dlcgame-tests-" + Guid.NewGuid().ToString("N"));
 
+        private readonly string previous = Environment.GetEnvironmentVariable("DLCGAME_SAVE_DIR");
+
         public TempSaveFolder()
         {
             Environment.SetEnvironmentVariable("DLCGAME_SAVE_DIR", Path);
@@ -106,7 +108,7 @@ namespace DLCGame.Tests
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable("DLCGAME_SAVE_DIR", null);
+            Environment.SetEnvironmentVariable("DLCGAME_SAVE_DIR", previous);
             if (Directory.Exists(Path))
                 Directory.Delete(Path, true);
         }

@@ -13,11 +13,12 @@ using Xunit;
 namespace DLCGame.Tests
 {
     /// <summary>
-    /// Saving, key bindings and awardments in the game GameplayFixture runs (needs xvfb).
+    /// Saving, key bindings and awardments in the game ProgramFixture runs (needs xvfb).
     /// </summary>
-    public class ServicesTests : IClassFixture<GameplayFixture>
+    [Collection("Program")]
+    public class ServicesTests
     {
-        public ServicesTests(GameplayFixture fixture)
+        public ServicesTests(ProgramFixture fixture)
         {
             CampaignManager.Instance.SetCampaign("dlcquest");
             DLCSaveManager.Instance.ClearSaveGameData();

@@ -19,14 +19,17 @@ namespace DLCGame.Tests
     /// Scenes loaded as a new game loads them, from a 6x6 tile map made here: it stands in the
     /// content managers' caches for the campaign's map while the scene loads.
     /// </summary>
-    public class WorldEngineTests : IClassFixture<GameplayFixture>
+    [Collection("Program")]
+    public class WorldEngineTests
     {
         private static readonly GameTime Frame = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.0 / 60.0));
-        private readonly GameplayFixture fixture;
+        private readonly ProgramFixture fixture;
 
-        public WorldEngineTests(GameplayFixture fixture)
+        public WorldEngineTests(ProgramFixture fixture)
         {
             this.fixture = fixture;
+            DLCLib.Campaigns.CampaignManager.Instance.SetCampaign("dlcquest");
+            DLCLib.Campaigns.CampaignManager.Instance.LoadCampaign();
         }
 
         private static TiledLib.MapObject MapObject(string type, string name, int x, int y, int width, int height, string key = null, string value = null)

@@ -54,6 +54,10 @@ namespace DLCLib.Screens
 			base.HandleInput(input);
 
 			PlayerIndex playerIndex = this.ControllingPlayer.Value;
+
+			// The tweaker overlay opens from gameplay; it closes itself on cancel.
+			if (!Singleton<TweakMan>.Instance.Screen.Enabled && input.IsTweakerMenu(this.ControllingPlayer))
+				Singleton<TweakMan>.Instance.ToggleTweakerScreen(playerIndex);
 			
 			// Scene input is handled only while this screen is active, so input stays with
 			// whatever screen covers it.
