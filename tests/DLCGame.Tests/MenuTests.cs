@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using Core;
 using DLCLib;
 using DLCLib.Save;
 using DLCLib.Screens;
@@ -25,7 +27,7 @@ namespace DLCGame.Tests
         }
 
         [Fact]
-        public void MainMenuEntriesFollowTrialAndSavedGame()
+        public void MainMenuEntriesOpenWhatTheyNameAndFollowTrialAndSavedGame()
         {
             MainMenuScreen menu = DLCScreenManager.Instance.GetScreens().OfType<MainMenuScreen>().Single();
             List<string> shown = ProgramFixture.Texts(menu);
@@ -34,6 +36,34 @@ namespace DLCGame.Tests
             Assert.Contains("Unlock Full Game", shown);
             Assert.Contains("Quit Campaign", shown);
             Assert.DoesNotContain("Save and Quit Campaign", shown);
+
+            // Each entry, chosen with the keyboard, opens what it names; Back returns.
+            GameScreen Open()
+            {
+                game.Tap(Keys.Down);
+                game.Tap(Keys.Enter);
+                return game.Top;
+            }
+            void Back()
+            {
+                game.Tap(Keys.Escape);
+                game.RunUntil(() => game.Top == menu);
+            }
+            Assert.IsType<AwardmentScreen>(Open());
+            Back();
+            Assert.IsType<LeaderboardScreen>(Open());
+            Back();
+            Assert.IsType<OptionsScreen>(Open());
+            Back();
+            var credits = Assert.IsType<CreditsScreen>(Open());
+            string file = Path.Combine(AppContext.BaseDirectory, "Content", "campaigns", "lfod", "data", "credits.txt");
+            Assert.Equal(File.ReadAllLines(file).Where(line => line.Length > 0 && !line.StartsWith("#")), ProgramFixture.Texts(credits).Where(text => text.Trim().Length > 0));
+            Back();
+            // The Xbox Live stand-in sells nothing: the game stays a trial.
+            Assert.Same(menu, Open());
+            game.RunFrames(2);
+            Assert.True(TrialManager.Instance.IsTrial);
+            Assert.Contains("Unlock Full Game", ProgramFixture.Texts(menu));
 
             try
             {
@@ -46,7 +76,12 @@ namespace DLCGame.Tests
                 Guide.IsTrialMode = true;
             }
 
-            DLCSaveManager.Instance.SaveGameData();
+            // A new game is saved at once: the pause menu offers to continue it or save and quit.
+            game.Tap(Keys.Down);
+            Open();
+            game.RunUntil(() => game.Top is DLCGameplayScreen, Keys.Space);
+            game.Tap(Keys.Escape);
+            menu = Assert.IsType<MainMenuScreen>(game.Top);
             game.RunFrames(2);
             shown = ProgramFixture.Texts(menu);
             Assert.Contains("Continue Game", shown);
@@ -54,6 +89,12 @@ namespace DLCGame.Tests
             Assert.Contains("Unlock Full Game", shown);
             Assert.Contains("Save and Quit Campaign", shown);
             Assert.DoesNotContain("Quit Campaign", shown);
+            game.Tap(Keys.Enter);
+            game.RunUntil(() => game.Top is DLCGameplayScreen);
+            game.Tap(Keys.Escape);
+            game.Tap(Keys.Up);
+            game.Tap(Keys.Enter);
+            Assert.IsType<CampaignSelectScreen>(game.Top);
         }
 
         [Fact]

@@ -182,12 +182,13 @@ namespace GameStateManagement
 
         protected void ReadCreditsFile(string filename)
         {
-            // Read from Content/campaigns/<campaign RootFolder>/data/<filename>.
+            // Read from Content/campaigns/<campaign RootFolder>/data/<filename> beside the program,
+            // whatever folder it was started from.
             string path = Path.Combine("Content", "campaigns");
             path = Path.Combine(path, Core.Singleton<CampaignManager>.Instance.Campaign.RootFolder);
             path = Path.Combine(path, "data");
             filename = Path.Combine(path, filename);
-            using (StreamReader streamReader = new StreamReader(filename))
+            using (StreamReader streamReader = new StreamReader(TitleContainer.OpenStream(filename)))
             {
                 string line;
                 while ((line = streamReader.ReadLine()) != null)

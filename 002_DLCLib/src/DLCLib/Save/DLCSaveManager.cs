@@ -76,13 +76,15 @@ namespace DLCLib.Save
         }
 
         /// <summary>
-        /// Reads the current campaign's game, if it has one, and sets the stopwatch to its time.
+        /// Reads the current campaign's game, if it has one, and sets the stopwatch to its time; the
+        /// stopwatch shows if the settings say so.
         /// </summary>
         public void LoadGameData()
         {
             SaveData = Load<SaveData>(GetSaveDataFilename(CampaignManager.Instance.Campaign.RootFolder));
             HasSavedGame = SaveData != null;
             StopwatchComponent.Instance.Reset(HasSavedGame ? TimeSpan.FromTicks(SaveData.ElapsedTicks) : TimeSpan.Zero);
+            StopwatchComponent.Instance.Visible = DLCUserSettings.ShowTimer;
         }
 
         /// <summary>

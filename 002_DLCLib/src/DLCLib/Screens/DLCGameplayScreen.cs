@@ -51,6 +51,9 @@ namespace DLCLib.Screens
 		/// </summary>
 		public override void HandleInput(Core.Input.InputState input)
 		{
+			// The open tweaker overlay takes the input, so the Escape that closes it does not pause.
+			if (Singleton<TweakMan>.Instance.Screen.Enabled)
+				return;
 			base.HandleInput(input);
 
 			PlayerIndex playerIndex = this.ControllingPlayer.Value;

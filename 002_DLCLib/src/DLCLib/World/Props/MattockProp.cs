@@ -72,9 +72,8 @@ namespace DLCLib.World.Props
                 sheet.SourceRectangle("mattock_prop_empty")
             }, 0.4f);
 
-            // Starts with the pickaxe sprite while isActive is still false. The flag and the
-            // sprite stay out of step until IsActive is assigned.
-            animPlayer.Play(idleAnim);
+            // Starts with the pickaxe on the hook, until the rocks' note takes it away.
+            IsActive = true;
         }
 
         /// <summary>

@@ -1,0 +1,225 @@
+using System.Linq;
+using System.Reflection;
+using DLCLib;
+using DLCLib.Campaigns;
+using DLCLib.Conversation;
+using DLCLib.DLC;
+using DLCLib.HUD;
+using DLCLib.Screens;
+using DLCLib.Scripts.LFOD;
+using GameStateManagement;
+using HUD;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace DLCGame.Tests
+{
+    /// <summary>
+    /// Both campaigns played with the keyboard: running, jumping, coins, dying; the store through
+    /// the shopkeep and the store computer; conversations and what they do.
+    /// </summary>
+    [Collection("Program")]
+    public class PlayTests
+    {
+        private readonly ProgramFixture game;
+
+        public PlayTests(ProgramFixture game)
+        {
+            this.game = game;
+            game.Restart();
+        }
+
+        private static Scene Scene { get { return SceneManager.Instance.CurrentScene; } }
+
+        private static Player Player { get { return Scene.Player; } }
+
+        private static float PlayerX { get { return Player.Position.X / Units.MetersPerPixel; } }
+
+        /// <summary>
+        /// Start New Game on the campaign's main menu, its opening played through by keys.
+        /// </summary>
+        private void NewGame(string campaign)
+        {
+            if (campaign == "dlcquest")
+            {
+                game.Tap(Keys.Up);
+                game.Tap(Keys.Enter);
+                game.RunUntil(() => game.Top is CampaignSelectScreen);
+                game.Tap(Keys.Space);
+                game.RunUntil(() => game.Top is MainMenuScreen && CampaignManager.Instance.Campaign.RootFolder == campaign);
+            }
+            game.Tap(Keys.Space);
+            game.RunUntil(() => game.Top is DLCGameplayScreen && !Scene.NISManager.HasControl && !Scene.ConversationManager.IsActive, Keys.Space);
+        }
+
+        /// <summary>
+        /// Puts the player at a map pixel and waits out the fake zone load that may follow, and the
+        /// camera, which updates only what is near it.
+        /// </summary>
+        private void TeleportTo(float x)
+        {
+            Player.Teleport(new Vector2(x, 592) * Units.MetersPerPixel);
+            game.RunFrames(10);
+            game.RunUntil(() => !Scene.IsLoading);
+            game.RunFrames(40);
+        }
+
+        /// <summary>
+        /// Walks right a step at a time until the player stands at the map pixel or is stopped.
+        /// </summary>
+        private void WalkRightTo(float x)
+        {
+            for (int i = 0; i < 200 && PlayerX < x && game.Top is DLCGameplayScreen; i++)
+            {
+                game.Hold(Keys.Right, 2);
+                game.RunFrames(2);
+            }
+        }
+
+        /// <summary>
+        /// X beside someone, then Space until the talk (and any cutscene) is over.
+        /// </summary>
+        private void TalkThrough()
+        {
+            game.Tap(Keys.X);
+            Assert.True(Scene.ConversationManager.IsActive);
+            game.RunUntil(() => !Scene.ConversationManager.IsActive && !Scene.NISManager.HasControl && !(game.Top is DialogPopup), Keys.Space);
+        }
+
+        private static string HUDCoins()
+        {
+            object count = typeof(CoinDisplay).GetField("coinCount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Scene.HUDManager.CoinDisplay);
+            return typeof(HUDText).GetField("dataStringBuilder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(count).ToString();
+        }
+
+        [Fact]
+        public void LfodPlayerRunsForCoinsJumpsAndDiesOnTheSpikesBackToTheStart()
+        {
+            NewGame("lfod");
+            float startX = PlayerX;
+            int coins = Player.Inventory.Coins;
+
+            // Along the village row of coins and past the first flag, which offers its pack.
+            WalkRightTo(260);
+            Assert.True(Player.Inventory.Coins > coins);
+            Assert.Equal(Player.Inventory.Coins.ToString(), HUDCoins());
+            Assert.True(DLCManager.Instance.IsUnlocked("checkpoint"));
+            float groundY = Player.Position.Y;
+            game.Hold(Keys.Space, 10);
+            Assert.True(Player.Position.Y < groundY - 1f);
+
+            // Out in the field, just past Roy's trigger, and on into his spikes.
+            TeleportTo(2760);
+            Assert.Equal("Field", Scene.CurrentZone.Name);
+            Assert.True(DLCManager.Instance.IsUnlocked("loading"));
+            for (int i = 0; i < 60 && Player.IsAlive; i++)
+                game.Hold(Keys.Right, 2);
+            Assert.False(Player.IsAlive);
+            game.RunUntil(() => Player.IsAlive && !Scene.IsLoading);
+            Assert.Equal(startX, PlayerX, 0);
+            Assert.Equal(Player.MaxHealth, Player.Health);
+            Assert.Equal("Village", Scene.CurrentZone.Name);
+        }
+
+        [Fact]
+        public void DLCQuestShopkeepSellsTheMovementPackAndThePlayerJumpsTheBlock()
+        {
+            NewGame("dlcquest");
+
+            // Without the pack the block stops him and Space does nothing.
+            WalkRightTo(440);
+            game.Hold(Keys.Space, 10);
+            Assert.InRange(PlayerX, 420, 448);
+
+            TalkThrough();
+            Assert.IsType<StoreScreen>(game.Top);
+            int coins = Player.Inventory.Coins;
+            game.Tap(Keys.Down);
+            game.Tap(Keys.Down);
+            Assert.Contains("Movement Pack", ProgramFixture.Texts((StoreScreen)game.Top));
+            game.Tap(Keys.X);
+            Assert.True(DLCManager.Instance.IsPurchased("movement", false));
+            Assert.Equal(coins - DLCManager.Instance.Packs["movement"].Data.Cost, Player.Inventory.Coins);
+            game.Tap(Keys.Escape);
+            game.RunUntil(() => game.Top is DLCGameplayScreen);
+
+            game.Hold(Keys.Right, 2);
+            game.Hold(Keys.Space, 10);
+            WalkRightTo(560);
+            Assert.True(PlayerX >= 560);
+        }
+
+        [Fact]
+        public void LfodStoreComputerIsBackAfterTheFakeEndingAndTheTrialRefusesPlants()
+        {
+            // A game saved after the fake ending, with the plants pack found, continued.
+            NewGame("lfod");
+            Scene.EventList.Add(FakeEnding.FAKE_ENDING_COMPLETE_STR);
+            DLCManager.Instance.UnlockPack("plants", false);
+            game.Tap(Keys.Escape);
+            game.Tap(Keys.Up);
+            game.Tap(Keys.Enter);
+            game.RunUntil(() => game.Top is CampaignSelectScreen);
+            game.Tap(Keys.Down);
+            game.Tap(Keys.Enter);
+            game.RunUntil(() => game.Top is MainMenuScreen && CampaignManager.Instance.Campaign.RootFolder == "lfod");
+            game.Tap(Keys.Enter);
+            game.RunUntil(() => game.Top is DLCGameplayScreen);
+
+            WalkRightTo(432);
+            game.Tap(Keys.X);
+            StoreScreen store = Assert.IsType<StoreScreen>(game.Top);
+            int coins = Player.Inventory.Coins;
+            game.Tap(Keys.Down);
+            Assert.Contains("Plants Pack", ProgramFixture.Texts(store));
+            game.Tap(Keys.X);
+            Assert.Contains(ProgramFixture.Texts((MessageBoxScreen)game.Top), text => text.Contains("full version"));
+            game.Tap(Keys.Space);
+            game.RunUntil(() => game.Top == store);
+            Assert.Equal(DLCPackStateEnum.Visible, DLCManager.Instance.Packs["plants"].State);
+            Assert.Equal(coins, Player.Inventory.Coins);
+        }
+
+        [Fact]
+        public void DLCQuestRandomEncounterTalksOnceAndUnlocksThePsychologicalPack()
+        {
+            NewGame("dlcquest");
+            TeleportTo(2990);
+
+            WalkRightTo(3080);
+            game.RunUntil(() => Scene.ConversationManager.IsActive);
+            for (int i = 0; i < 40 && Scene.ConversationManager.IsActive; i++)
+            {
+                Assert.Single(DLCScreenManager.Instance.GetScreens().OfType<DialogPopup>());
+                game.Tap(Keys.Space);
+                game.RunFrames(30);
+            }
+            game.RunFrames(60);
+            Assert.IsType<DLCGameplayScreen>(game.Top);
+            Assert.Equal(DLCPackStateEnum.Visible, DLCManager.Instance.Packs["psychological"].State);
+        }
+
+        [Fact]
+        public void LfodFetchQuestGoesFromTheChecklistToTheBindle()
+        {
+            NewGame("lfod");
+            TeleportTo(944);
+            TalkThrough();
+            TalkThrough();
+            Assert.True(Scene.HUDManager.ObjectiveDisplay.Enabled);
+
+            // The supplies lie in the ice cave, past the snow for season pass holders.
+            TeleportTo(3460);
+            WalkRightTo(3530);
+            Assert.Contains(DLCLib.Character.FetchNPC.FETCH_COLLECTED_STR, Scene.EventList);
+
+            TeleportTo(944);
+            // The box is shown off before the player moves again.
+            game.RunUntil(() => Scene.HUDManager.ShowHUD);
+            TalkThrough();
+            Assert.True(Player.Inventory.HasBindle);
+            Assert.Contains(ConversationManager.FETCH_QUEST_COMPLETE_STR, Scene.EventList);
+        }
+    }
+}

@@ -1,0 +1,222 @@
+using Awardments;
+using AwardmentDataTypes;
+using DLCLib;
+using DLCLib.Campaigns;
+using DLCLib.Character;
+using DLCLib.DLC;
+using DLCLib.Screens;
+using DLCLib.Scripts.LFOD;
+using GameStateManagement;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace DLCGame.Tests
+{
+    /// <summary>
+    /// The story played through the program: cutscenes, the troll and the shopkeep boss, the fake
+    /// endings, the endings with their credits and the stats screen.
+    /// </summary>
+    [Collection("Program")]
+    public class StoryTests
+    {
+        private readonly ProgramFixture game;
+
+        public StoryTests(ProgramFixture game)
+        {
+            this.game = game;
+            game.Restart();
+        }
+
+        /// <summary>
+        /// Just past dlcquest's vine; further on, X would talk to the villain.
+        /// </summary>
+        private const float Vine = 4300;
+
+        private static Scene Scene { get { return SceneManager.Instance.CurrentScene; } }
+
+        private static float PlayerX { get { return Scene.Player.Position.X / Units.MetersPerPixel; } }
+
+        private static float NpcX(string name)
+        {
+            return Scene.NPCManager.GetNPCByName(name).GetPhysicsObject().Position.X / Units.MetersPerPixel;
+        }
+
+        /// <summary>
+        /// Start New Game on the campaign's main menu, its opening played through by keys.
+        /// </summary>
+        private void NewGame(string campaign)
+        {
+            if (campaign == "dlcquest")
+            {
+                game.Tap(Keys.Up);
+                game.Tap(Keys.Enter);
+                game.RunUntil(() => game.Top is CampaignSelectScreen);
+                game.Tap(Keys.Space);
+                game.RunUntil(() => game.Top is MainMenuScreen && CampaignManager.Instance.Campaign.RootFolder == campaign);
+            }
+            game.Tap(Keys.Space);
+            game.RunUntil(() => game.Top is MessageBoxScreen, Keys.Space);
+            game.Tap(Keys.Space);
+            game.RunUntil(() => game.Top is DLCGameplayScreen);
+        }
+
+        /// <summary>
+        /// Puts the player at a map pixel and waits out the fake zone load that may follow.
+        /// </summary>
+        private void TeleportTo(float x)
+        {
+            Scene.Player.Teleport(new Vector2(x, 592) * Units.MetersPerPixel);
+            game.RunFrames(10);
+            game.RunUntil(() => !Scene.IsLoading);
+        }
+
+        /// <summary>
+        /// Steps right until the player stands a sword's reach left of the NPC, facing it.
+        /// </summary>
+        private void StepUpTo(string npc)
+        {
+            for (int i = 0; i < 60 && PlayerX > NpcX(npc) - 80; i++)
+                game.Hold(Keys.Left, 4);
+            for (int i = 0; i < 200 && PlayerX < NpcX(npc) - 70; i++)
+            {
+                game.Hold(Keys.Right, 1);
+                game.RunFrames(6);
+            }
+        }
+
+        private static bool Awarded(string name)
+        {
+            return AwardmentManager.Instance.Awardments[name].State == AwardmentState.Awarded;
+        }
+
+        private void AssertStatsShowRank()
+        {
+            game.RunUntil(() => game.Top is StatsScreen, null, 4000);
+            Assert.Contains(ProgramFixture.Texts((StatsScreen)game.Top), text => text.Contains("Rank: "));
+            Assert.Contains(DLCScreenManager.Instance.GetScreens(), screen => screen is MainMenuScreen);
+        }
+
+        [Fact]
+        public void DLCQuestTrollFallsAndTheEndingIsFakeUntilTheRealOneIsBought()
+        {
+            NewGame("dlcquest");
+
+            // The sword comes from the blacksmith's grindstone.
+            Scene.Player.Inventory.HasSword = true;
+            TeleportTo(3960);
+            NPC troll = Scene.NPCManager.GetNPCByName("troll");
+            for (int i = 0; i < 30 && troll.IsAlive; i++)
+            {
+                StepUpTo("troll");
+                game.Tap(Keys.X);
+                game.RunFrames(20);
+            }
+            Assert.False(troll.IsAlive);
+
+            // On past the troll, through the vine, to the end beyond the villain.
+            for (int i = 0; i < 100 && !(game.Top is DialogPopup); i++)
+            {
+                game.Hold(Keys.Right, 8);
+                if (PlayerX < Vine)
+                    game.Tap(Keys.X);
+            }
+            game.RunUntil(() => game.Top is CreditsScreen, Keys.Space);
+            game.RunUntil(() => game.Top is MainMenuScreen, null, 3000);
+            Assert.Contains("Continue Game", ProgramFixture.Texts((MainMenuScreen)game.Top));
+            Assert.True(Awarded("fakeending"));
+            Assert.Equal(DLCPackStateEnum.Visible, DLCManager.Instance.Packs["realending"].State);
+
+            // Bought at the store: the real ending, and armor for the horse.
+            game.Tap(Keys.Space);
+            game.RunUntil(() => game.Top is DLCGameplayScreen);
+            DLCManager.Instance.SetPackState("realending", DLCPackStateEnum.Purchased);
+            DLCManager.Instance.SetPackState("horsearmor", DLCPackStateEnum.Purchased);
+            for (int i = 0; i < 40 && !(game.Top is DialogPopup); i++)
+                game.Hold(Keys.Right, 8);
+            game.RunUntil(() => game.Top is CreditsScreen, Keys.Space);
+            AssertStatsShowRank();
+            Assert.True(Awarded("goodending"));
+        }
+
+        [Fact]
+        public void LfodShepherdFallsToPlantsAndTheFakeEndingLosesTheConnection()
+        {
+            NewGame("lfod");
+
+            TeleportTo(1900);
+            for (int i = 0; i < 30 && !(game.Top is DialogPopup); i++)
+                game.Hold(Keys.Right, 4);
+            game.RunUntil(() => game.Top is DLCGameplayScreen, Keys.Space);
+            Assert.Contains(ShepherdEncounter.SHEPHERD_ENCOUNTER_TRIGGERED_STR, Scene.EventList);
+
+            // The trial refuses the plants pack: only the full game goes on from here.
+            Guide.IsTrialMode = false;
+            try
+            {
+                game.RunFrames(2);
+                DLCManager.Instance.UnlockPack("plants");
+                Scene.Player.Inventory.Coins = DLCManager.Instance.Packs["plants"].Data.Cost;
+                Assert.True(DLCManager.Instance.PurchasePack("plants"));
+                game.RunFrames(250);
+                TeleportTo(2130);
+                for (int i = 0; i < 30 && !(game.Top is DialogPopup); i++)
+                    game.Hold(Keys.Right, 4);
+                game.RunUntil(() => game.Top is MessageBoxScreen, Keys.Space);
+                Assert.Contains(FakeEnding.FAKE_ENDING_COMPLETE_STR, Scene.EventList);
+                Assert.True(Awarded("favorite"));
+                Assert.InRange(PlayerX, 96, 160);
+
+                game.RunUntil(() => DLCManager.Instance.IsUnlocked("finishedworld"), Keys.Space, 4000);
+                game.RunUntil(() => game.Top is DLCGameplayScreen);
+            }
+            finally
+            {
+                Guide.IsTrialMode = true;
+                game.RunFrames(2);
+            }
+        }
+
+        [Fact]
+        public void LfodShopkeepBossFightEndsTheGame()
+        {
+            NewGame("lfod");
+
+            // At the arena's door, past the construction site that only the full game opens.
+            Scene.Player.Inventory.Coins = BossFight.NUM_COINS_REQUIRED;
+            TeleportTo(4420);
+            game.Hold(Keys.Right, 20);
+            game.RunFrames(10);
+            game.RunUntil(() => !Scene.IsLoading);
+            game.Hold(Keys.Right, 10);
+            game.Tap(Keys.X);
+            game.RunUntil(() => Scene.IsBossMode && game.Top is DLCGameplayScreen, Keys.Space);
+
+            foreach (int bossCoins in new[] { 15, 20, 30 })
+            {
+                // Stands for the coins the boss throws, caught in play.
+                Scene.Player.Inventory.BossCoins = bossCoins;
+                game.RunUntil(() => game.Top is StoreScreen, Keys.Space);
+                game.Tap(Keys.Space);
+                game.Tap(Keys.Escape);
+                game.RunUntil(() => game.Top is DLCGameplayScreen);
+                // The new sword is shown off before the player moves again.
+                game.RunFrames(250);
+                StepUpTo("shopkeepboss");
+                for (int i = 0; i < 10 && game.Top is DLCGameplayScreen; i++)
+                {
+                    game.Tap(Keys.X);
+                    game.RunFrames(20);
+                }
+                if (bossCoins < 30)
+                    game.RunUntil(() => game.Top is DLCGameplayScreen, Keys.Space);
+            }
+
+            game.RunUntil(() => game.Top is EndGameScreen);
+            game.RunUntil(() => game.Top is CreditsScreen, null, 3000);
+            AssertStatsShowRank();
+            Assert.True(Awarded("finishedgame"));
+        }
+    }
+}
