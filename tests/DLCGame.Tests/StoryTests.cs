@@ -94,7 +94,10 @@ namespace DLCGame.Tests
         private void AssertStatsShowRank()
         {
             game.RunUntil(() => game.Top is StatsScreen, null, 4000);
+            game.RunFrames(10);
             Assert.Contains(ProgramFixture.Texts((StatsScreen)game.Top), text => text.Contains("Rank: "));
+            // A game started new and finished in this session goes to the leaderboards.
+            Assert.Contains("Score uploaded", ProgramFixture.Texts((StatsScreen)game.Top));
             Assert.Contains(DLCScreenManager.Instance.GetScreens(), screen => screen is MainMenuScreen);
         }
 

@@ -27,10 +27,12 @@ namespace DLCLib.Campaigns
 		}
 
 		/// <summary>
-		/// Runs once the new game's scene is loaded; the run timer starts from zero.
+		/// Runs once the new game's scene is loaded; the run timer starts from zero, a time the
+		/// stats screen may upload.
 		/// </summary>
 		public virtual void OnNewGame()
 		{
+			StopwatchComponent.Instance.IsValidTime = true;
 			StopwatchComponent.Instance.Reset(TimeSpan.Zero);
 			StopwatchComponent.Instance.Start();
 		}

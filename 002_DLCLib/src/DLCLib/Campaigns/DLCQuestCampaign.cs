@@ -7,7 +7,7 @@ using DLCLib.World.Props;
 namespace DLCLib.Campaigns
 {
 	/// <summary>
-	/// DLC Quest: a new game opens with the "intro" cutscene; the blacksmith's grindstone stands
+	/// The first campaign ("dlcquest"): a new game opens with the "intro" cutscene; the blacksmith's grindstone stands
 	/// at the "grindstone" locator.
 	/// </summary>
 	public class DLCQuestCampaign : Campaign

@@ -9,7 +9,7 @@ using DLCLib.Scripts.LFOD;
 namespace DLCLib.Campaigns
 {
 	/// <summary>
-	/// Live Freemium or Die: health, boss coins, the HD Brown post effect and a boss fight that
+	/// The sequel campaign ("lfod"): health, boss coins, the HD Brown post effect and a boss fight that
 	/// ends when the player dies.
 	/// </summary>
 	public class LFODCampaign : Campaign
