@@ -9,7 +9,6 @@ using DLCLib.Screens;
 using DLCLib.Scripts.LFOD;
 using GameStateManagement;
 using HUD;
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -35,35 +34,6 @@ namespace DLCGame.Tests
         private static Player Player { get { return Scene.Player; } }
 
         private static float PlayerX { get { return Player.Position.X / Units.MetersPerPixel; } }
-
-        /// <summary>
-        /// Start New Game on the campaign's main menu, its opening played through by keys.
-        /// </summary>
-        private void NewGame(string campaign)
-        {
-            if (campaign == "dlcquest")
-            {
-                game.Tap(Keys.Up);
-                game.Tap(Keys.Enter);
-                game.RunUntil(() => game.Top is CampaignSelectScreen);
-                game.Tap(Keys.Space);
-                game.RunUntil(() => game.Top is MainMenuScreen && CampaignManager.Instance.Campaign.RootFolder == campaign);
-            }
-            game.Tap(Keys.Space);
-            game.RunUntil(() => game.Top is DLCGameplayScreen && !Scene.NISManager.HasControl && !Scene.ConversationManager.IsActive, Keys.Space);
-        }
-
-        /// <summary>
-        /// Puts the player at a map pixel and waits out the fake zone load that may follow, and the
-        /// camera, which updates only what is near it.
-        /// </summary>
-        private void TeleportTo(float x)
-        {
-            Player.Teleport(new Vector2(x, 592) * Units.MetersPerPixel);
-            game.RunFrames(10);
-            game.RunUntil(() => !Scene.IsLoading);
-            game.RunFrames(40);
-        }
 
         /// <summary>
         /// Walks right a step at a time until the player stands at the map pixel or is stopped.
@@ -96,7 +66,7 @@ namespace DLCGame.Tests
         [Fact]
         public void LfodPlayerRunsForCoinsJumpsAndDiesOnTheSpikesBackToTheStart()
         {
-            NewGame("lfod");
+            game.PlayNewGame("lfod");
             float startX = PlayerX;
             int coins = Player.Inventory.Coins;
 
@@ -110,7 +80,7 @@ namespace DLCGame.Tests
             Assert.True(Player.Position.Y < groundY - 1f);
 
             // Out in the field, just past Roy's trigger, and on into his spikes.
-            TeleportTo(2760);
+            game.TeleportTo(2760);
             Assert.Equal("Field", Scene.CurrentZone.Name);
             Assert.True(DLCManager.Instance.IsUnlocked("loading"));
             for (int i = 0; i < 60 && Player.IsAlive; i++)
@@ -125,7 +95,7 @@ namespace DLCGame.Tests
         [Fact]
         public void DLCQuestShopkeepSellsTheMovementPackAndThePlayerJumpsTheBlock()
         {
-            NewGame("dlcquest");
+            game.PlayNewGame("dlcquest");
 
             // Without the pack the block stops him and Space does nothing.
             WalkRightTo(440);
@@ -154,7 +124,7 @@ namespace DLCGame.Tests
         public void LfodStoreComputerIsBackAfterTheFakeEndingAndTheTrialRefusesPlants()
         {
             // A game saved after the fake ending, with the plants pack found, continued.
-            NewGame("lfod");
+            game.PlayNewGame("lfod");
             Scene.EventList.Add(FakeEnding.FAKE_ENDING_COMPLETE_STR);
             DLCManager.Instance.UnlockPack("plants", false);
             game.Tap(Keys.Escape);
@@ -184,8 +154,8 @@ namespace DLCGame.Tests
         [Fact]
         public void DLCQuestRandomEncounterTalksOnceAndUnlocksThePsychologicalPack()
         {
-            NewGame("dlcquest");
-            TeleportTo(2990);
+            game.PlayNewGame("dlcquest");
+            game.TeleportTo(2990);
 
             WalkRightTo(3080);
             game.RunUntil(() => Scene.ConversationManager.IsActive);
@@ -203,18 +173,18 @@ namespace DLCGame.Tests
         [Fact]
         public void LfodFetchQuestGoesFromTheChecklistToTheBindle()
         {
-            NewGame("lfod");
-            TeleportTo(944);
+            game.PlayNewGame("lfod");
+            game.TeleportTo(944);
             TalkThrough();
             TalkThrough();
             Assert.True(Scene.HUDManager.ObjectiveDisplay.Enabled);
 
             // The supplies lie in the ice cave, past the snow for season pass holders.
-            TeleportTo(3460);
+            game.TeleportTo(3460);
             WalkRightTo(3530);
             Assert.Contains(DLCLib.Character.FetchNPC.FETCH_COLLECTED_STR, Scene.EventList);
 
-            TeleportTo(944);
+            game.TeleportTo(944);
             // The box is shown off before the player moves again.
             game.RunUntil(() => Scene.HUDManager.ShowHUD);
             TalkThrough();

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using DLCLib;
+using DLCLib.Campaigns;
 using DLCLib.Screens;
 using GameStateManagement;
 using HUD;
@@ -119,6 +120,35 @@ namespace DLCGame.Tests
             }
             DLCScreenManager.Instance.AddScreen(new DLCGameplayScreen(), PlayerIndex.One);
             return SceneManager.Instance.CurrentScene;
+        }
+
+        /// <summary>
+        /// Start New Game on the campaign's main menu, its opening played through by keys.
+        /// </summary>
+        public void PlayNewGame(string campaign)
+        {
+            if (campaign == "dlcquest")
+            {
+                Tap(Keys.Up);
+                Tap(Keys.Enter);
+                RunUntil(() => Top is CampaignSelectScreen);
+                Tap(Keys.Space);
+                RunUntil(() => Top is MainMenuScreen && CampaignManager.Instance.Campaign.RootFolder == campaign);
+            }
+            Tap(Keys.Space);
+            RunUntil(() => Top is DLCGameplayScreen && !SceneManager.Instance.CurrentScene.NISManager.HasControl && !SceneManager.Instance.CurrentScene.ConversationManager.IsActive, Keys.Space);
+        }
+
+        /// <summary>
+        /// Puts the player at a map pixel and waits out the fake zone load that may follow, and the
+        /// camera, which updates only what is near it.
+        /// </summary>
+        public void TeleportTo(float x)
+        {
+            SceneManager.Instance.CurrentScene.Player.Teleport(new Vector2(x, 592) * Units.MetersPerPixel);
+            RunFrames(10);
+            RunUntil(() => !SceneManager.Instance.CurrentScene.IsLoading);
+            RunFrames(40);
         }
 
         /// <summary>

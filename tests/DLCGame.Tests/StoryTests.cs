@@ -1,13 +1,11 @@
 using Awardments;
 using AwardmentDataTypes;
 using DLCLib;
-using DLCLib.Campaigns;
 using DLCLib.Character;
 using DLCLib.DLC;
 using DLCLib.Screens;
 using DLCLib.Scripts.LFOD;
 using GameStateManagement;
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -44,35 +42,6 @@ namespace DLCGame.Tests
         }
 
         /// <summary>
-        /// Start New Game on the campaign's main menu, its opening played through by keys.
-        /// </summary>
-        private void NewGame(string campaign)
-        {
-            if (campaign == "dlcquest")
-            {
-                game.Tap(Keys.Up);
-                game.Tap(Keys.Enter);
-                game.RunUntil(() => game.Top is CampaignSelectScreen);
-                game.Tap(Keys.Space);
-                game.RunUntil(() => game.Top is MainMenuScreen && CampaignManager.Instance.Campaign.RootFolder == campaign);
-            }
-            game.Tap(Keys.Space);
-            game.RunUntil(() => game.Top is MessageBoxScreen, Keys.Space);
-            game.Tap(Keys.Space);
-            game.RunUntil(() => game.Top is DLCGameplayScreen);
-        }
-
-        /// <summary>
-        /// Puts the player at a map pixel and waits out the fake zone load that may follow.
-        /// </summary>
-        private void TeleportTo(float x)
-        {
-            Scene.Player.Teleport(new Vector2(x, 592) * Units.MetersPerPixel);
-            game.RunFrames(10);
-            game.RunUntil(() => !Scene.IsLoading);
-        }
-
-        /// <summary>
         /// Steps right until the player stands a sword's reach left of the NPC, facing it.
         /// </summary>
         private void StepUpTo(string npc)
@@ -104,11 +73,11 @@ namespace DLCGame.Tests
         [Fact]
         public void DLCQuestTrollFallsAndTheEndingIsFakeUntilTheRealOneIsBought()
         {
-            NewGame("dlcquest");
+            game.PlayNewGame("dlcquest");
 
             // The sword comes from the blacksmith's grindstone.
             Scene.Player.Inventory.HasSword = true;
-            TeleportTo(3960);
+            game.TeleportTo(3960);
             NPC troll = Scene.NPCManager.GetNPCByName("troll");
             for (int i = 0; i < 30 && troll.IsAlive; i++)
             {
@@ -146,9 +115,9 @@ namespace DLCGame.Tests
         [Fact]
         public void LfodShepherdFallsToPlantsAndTheFakeEndingLosesTheConnection()
         {
-            NewGame("lfod");
+            game.PlayNewGame("lfod");
 
-            TeleportTo(1900);
+            game.TeleportTo(1900);
             for (int i = 0; i < 30 && !(game.Top is DialogPopup); i++)
                 game.Hold(Keys.Right, 4);
             game.RunUntil(() => game.Top is DLCGameplayScreen, Keys.Space);
@@ -163,7 +132,7 @@ namespace DLCGame.Tests
                 Scene.Player.Inventory.Coins = DLCManager.Instance.Packs["plants"].Data.Cost;
                 Assert.True(DLCManager.Instance.PurchasePack("plants"));
                 game.RunFrames(250);
-                TeleportTo(2130);
+                game.TeleportTo(2130);
                 for (int i = 0; i < 30 && !(game.Top is DialogPopup); i++)
                     game.Hold(Keys.Right, 4);
                 game.RunUntil(() => game.Top is MessageBoxScreen, Keys.Space);
@@ -184,11 +153,11 @@ namespace DLCGame.Tests
         [Fact]
         public void LfodShopkeepBossFightEndsTheGame()
         {
-            NewGame("lfod");
+            game.PlayNewGame("lfod");
 
             // At the arena's door, past the construction site that only the full game opens.
             Scene.Player.Inventory.Coins = BossFight.NUM_COINS_REQUIRED;
-            TeleportTo(4420);
+            game.TeleportTo(4420);
             game.Hold(Keys.Right, 20);
             game.RunFrames(10);
             game.RunUntil(() => !Scene.IsLoading);
