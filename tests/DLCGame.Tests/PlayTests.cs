@@ -59,8 +59,7 @@ namespace DLCGame.Tests
 
         private static string HUDCoins()
         {
-            object count = typeof(CoinDisplay).GetField("coinCount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Scene.HUDManager.CoinDisplay);
-            return typeof(HUDText).GetField("dataStringBuilder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(count).ToString();
+            return ProgramFixture.Text((HUDText)typeof(CoinDisplay).GetField("coinCount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Scene.HUDManager.CoinDisplay));
         }
 
         [Fact]

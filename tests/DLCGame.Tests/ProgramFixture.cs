@@ -161,12 +161,20 @@ namespace DLCGame.Tests
             return texts;
         }
 
+        /// <summary>
+        /// The text a HUD text shows now.
+        /// </summary>
+        public static string Text(HUDText text)
+        {
+            return typeof(HUDText).GetField("dataStringBuilder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(text).ToString();
+        }
+
         private static void Collect(HUDElement element, List<string> texts)
         {
             if (!element.Visible)
                 return;
             if (element is HUDText)
-                texts.Add(typeof(HUDText).GetField("dataStringBuilder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(element).ToString());
+                texts.Add(Text((HUDText)element));
             if (element is HUDContainer)
                 foreach (HUDElement child in ((HUDContainer)element).Elements)
                     Collect(child, texts);

@@ -54,8 +54,7 @@ namespace DLCGame.Tests
 
         private static string TimerText()
         {
-            object timerText = typeof(StopwatchComponent).GetField("timerText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StopwatchComponent.Instance);
-            return typeof(HUDText).GetField("dataStringBuilder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(timerText).ToString();
+            return ProgramFixture.Text((HUDText)typeof(StopwatchComponent).GetField("timerText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StopwatchComponent.Instance));
         }
 
         /// <summary>

@@ -7,8 +7,8 @@ using DLCLib.World.Props;
 namespace DLCLib.Campaigns
 {
 	/// <summary>
-	/// The first campaign ("dlcquest"): a new game opens with the "intro" cutscene; the blacksmith's grindstone stands
-	/// at the "grindstone" locator.
+	/// The first campaign ("dlcquest"): a new game opens with the "intro" cutscene; the
+	/// blacksmith's grindstone stands at the "grindstone" locator.
 	/// </summary>
 	public class DLCQuestCampaign : Campaign
 	{

@@ -9,8 +9,8 @@ using DLCLib.Scripts.LFOD;
 namespace DLCLib.Campaigns
 {
 	/// <summary>
-	/// The sequel campaign ("lfod"): health, boss coins, the HD Brown post effect and a boss fight that
-	/// ends when the player dies.
+	/// The sequel campaign ("lfod"): health, boss coins, the HD Brown post effect and a boss fight
+	/// that ends when the player dies.
 	/// </summary>
 	public class LFODCampaign : Campaign
 	{
