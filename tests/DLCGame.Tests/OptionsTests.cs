@@ -169,6 +169,23 @@ namespace DLCGame.Tests
         }
 
         [Fact]
+        public void EscapeAtTheKeyPromptCancelsAndKeepsTheBinding()
+        {
+            Keys jump = DLCInputManager.Instance.GetBinding(InputAction.Jump).Key;
+            Open<OptionsScreen>(Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
+            Open<ControlsMenuScreen>(Keys.Down, Keys.Enter);
+            Open<KeybindMenuScreen>(Keys.Down, Keys.Enter);
+            Open<BindKeyPromptScreen>(Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
+            // Escape as the window's event watch gets it (scancode 41, keycode 27), then as the
+            // game polls it.
+            PushKey(0x300, 41, 27);
+            PushKey(0x301, 41, 27);
+            game.Tap(Keys.Escape);
+            game.RunUntil(() => game.Top is KeybindMenuScreen);
+            Assert.Equal(jump, DLCInputManager.Instance.GetBinding(InputAction.Jump).Key);
+        }
+
+        [Fact]
         public void CoinCollectorIsAwardedInPlayWithAToastAndShownOnTheAwardmentScreen()
         {
             Scene scene = game.NewGame();

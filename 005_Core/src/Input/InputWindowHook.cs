@@ -58,7 +58,8 @@ namespace Core.Input
 						if (Marshal.ReadByte(sdlEvent, 13) == 0)
 						{
 							Keys key = ScancodeToKey(Marshal.ReadInt32(sdlEvent, 16));
-							if (key != Keys.None)
+							// Escape is no binding: it is left to the prompt, which cancels on it.
+							if (key != Keys.None && key != Keys.Escape)
 							{
 								receiver.ReceiveKey(key);
 							}
