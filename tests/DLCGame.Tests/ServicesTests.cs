@@ -123,5 +123,18 @@ namespace DLCGame.Tests
             Assert.Equal(AwardmentState.Awarded, AwardmentManager.Instance.Awardments["packingheat"].State);
             Assert.Contains(DLCSaveManager.Instance.SaveData.Awardments, a => a.Name == "packingheat" && a.State == AwardmentState.Awarded);
         }
+
+        [Fact]
+        public void ShearMadnessComesWhenTheLastSheepIsKilledNotWhenTheMapReloadsAKill()
+        {
+            Load("dlcquest").NPCManager.GetNPCByName("horse").Die(true);
+            DLCSaveManager.Instance.SaveGameData();
+            Scene scene = Load("dlcquest");
+            Assert.False(Steam.SteamClient.IsAchieved("ACH_DLCQ_MURDERER"));
+
+            foreach (var sheep in scene.SheepList.ToArray())
+                sheep.Die(true);
+            Assert.True(Steam.SteamClient.IsAchieved("ACH_DLCQ_MURDERER"));
+        }
     }
 }

@@ -637,6 +637,8 @@ namespace DLCLib
         /// <param name="mob"></param>
         internal void RecordMobDeath(Mob mob)
         {
+            // A mob the map reloads dead has its death recorded already: it is no new kill.
+            bool isNewKill = !map.MapState.KilledMobPositions.Contains(mob.GetSpawnPosition());
             map.RecordMobDeath(mob);
 
             // If sheep, remove from lists
@@ -648,7 +650,7 @@ namespace DLCLib
             }
 
             // Control the flock murderer awardment
-            Awardments.AwardmentUtil.CheckMurdererAwardment();
+            if (isNewKill) Awardments.AwardmentUtil.CheckMurdererAwardment();
         }
 
         /// <summary>
