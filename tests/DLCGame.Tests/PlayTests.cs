@@ -190,5 +190,22 @@ namespace DLCGame.Tests
             Assert.True(Player.Inventory.HasBindle);
             Assert.Contains(ConversationManager.FETCH_QUEST_COMPLETE_STR, Scene.EventList);
         }
+
+        [Fact]
+        public void LfodVillagersHighlightedShepherdIsDrawnOverItsWord()
+        {
+            game.PlayNewGame("lfod");
+            DLCManager.Instance.SetPackState("coloredtext", DLCPackStateEnum.Purchased);
+            game.TeleportTo(688);
+            // The pack is shown off before the player moves again.
+            game.RunUntil(() => Scene.HUDManager.ShowHUD);
+            game.Tap(Keys.X);
+            DialogDisplay dialog = Scene.HUDManager.DialogDisplay;
+            HUDText line = (HUDText)typeof(DialogDisplay).GetField("dialogText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+            game.RunUntil(() => ProgramFixture.Text(line).Contains("#shepherd#") && dialog.IsCurrentDialogComplete(), Keys.Space);
+            // The overlay has a space for each letter not highlighted, so both must measure alike.
+            string overlay = typeof(HUDText).GetField("coloredStringBuilder", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(line).ToString();
+            Assert.Equal(line.Font.MeasureString(ProgramFixture.Text(line).Replace("#", "")), line.Font.MeasureString(overlay));
+        }
     }
 }

@@ -283,7 +283,7 @@ namespace HUD
         /// <summary>
         /// A '#' toggles highlighting and is dropped from both outputs. Highlighted characters and
         /// newlines are copied to the colored buffer, and every other character becomes a space, so
-        /// the overlay keeps the same layout as the main text.
+        /// in a fixed-width font the overlay keeps the same layout as the main text.
         /// </summary>
         protected void UpdateColoredText()
         {
