@@ -77,11 +77,6 @@ namespace GameStateManagement
 				AlignmentType = Alignment.Center
 			});
 
-			AddElement(textContainer, new AlignmentConstraints
-			{
-				AlignmentType = Alignment.Center
-			});
-
 			SetData(message);
 			inputPanel.Visible = true;
 
@@ -92,6 +87,17 @@ namespace GameStateManagement
 							new MenuInput(new List<Buttons> { Buttons.B }, new List<Keys> { Keys.Escape }, null, "Cancel", OnCancel));
 			}
 
+			// The hints sit just under the box, clear of the covered screen's hints at the bottom.
+			container.ClearElements();
+			AddElement(textContainer, new AlignmentConstraints
+			{
+				AlignmentType = Alignment.Center
+			});
+			AddElement(inputPanel, new AlignmentConstraints
+			{
+				AlignmentType = Alignment.Center,
+				VerticalPad = (textContainer.Size.Y + inputPanel.Size.Y) / 2f + 20f
+			});
 			container.Layout();
 		}
 
