@@ -13,7 +13,7 @@ namespace DLCLib.HUD
         /// Shared by every callout, and public and writable. The text width and the container size
         /// both come from it.
         /// </summary>
-        public static Vector2 SIZE = new Vector2(560, 175);
+        public static Vector2 SIZE = new Vector2(450, 175);
 
         protected SpriteSheet spriteSheet;
 
@@ -68,8 +68,8 @@ namespace DLCLib.HUD
             base.Update(dt);
 
             Vector2 onScreenPosition = SceneManager.Instance.CurrentScene.Camera.WorldSpaceToScreenSpace(worldSpacePosition);
-            // Centres the box on the projected point. Example: a 560x175 box at screen point
-            // (640,360) gets its top-left at (360,272.5).
+            // Centres the box on the projected point. Example: a 450x175 box at screen point
+            // (640,360) gets its top-left at (415,272.5).
             container.SetPosition(onScreenPosition - container.Size / 2f);
             
             // Layout is redone after moving so the child text follows the container.
