@@ -9,6 +9,7 @@ using DLCLib.Screens;
 using DLCLib.Scripts.LFOD;
 using GameStateManagement;
 using HUD;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -151,9 +152,10 @@ namespace DLCGame.Tests
         }
 
         [Fact]
-        public void DLCQuestRandomEncounterTalksOnceAndUnlocksThePsychologicalPack()
+        public void DLCQuestRandomEncounterTalksOnceUnlocksThePsychologicalPackAndCanBeJumped()
         {
             game.PlayNewGame("dlcquest");
+            DLCManager.Instance.SetPackState("movement", DLCPackStateEnum.Purchased);
             game.TeleportTo(2990);
 
             WalkRightTo(3080);
@@ -167,6 +169,30 @@ namespace DLCGame.Tests
             game.RunFrames(60);
             Assert.IsType<DLCGameplayScreen>(game.Top);
             Assert.Equal(DLCPackStateEnum.Visible, DLCManager.Instance.Packs["psychological"].State);
+
+            // It sent the player back west; the trial can't buy the pack, but a jump clears it.
+            Assert.True(PlayerX < 3000);
+            game.Jump(Keys.Right);
+            Assert.True(PlayerX > 3120);
+            Assert.False(Scene.NISManager.HasControl);
+        }
+
+        [Fact]
+        public void DLCQuestCaveShowsItsSilhouettesOnTheLightBackdropByDayAndNight()
+        {
+            game.PlayNewGame("dlcquest");
+            game.TeleportTo(1800);
+            // Once the cave's shadow has faded in.
+            game.RunFrames(200);
+            foreach (bool day in new[] { true, false })
+            {
+                Scene.SetDaytime(day);
+                game.RunFrames(2);
+                Color[] frame = new Color[game.Game.GraphicsDevice.PresentationParameters.BackBufferWidth * game.Game.GraphicsDevice.PresentationParameters.BackBufferHeight];
+                game.Game.GraphicsDevice.GetBackBufferData(frame);
+                Assert.InRange(frame.Count(c => c.R + c.G + c.B > 450) * 100 / frame.Length, 30, 90);
+                Assert.InRange(frame.Count(c => c.R + c.G + c.B < 60) * 100 / frame.Length, 10, 70);
+            }
         }
 
         [Fact]

@@ -101,6 +101,22 @@ namespace DLCGame.Tests
             keys.Remove(key);
         }
 
+        /// <summary>
+        /// Holds the direction through a full jump, and through a second one from its top if asked.
+        /// </summary>
+        public void Jump(Keys direction, bool twice = false)
+        {
+            keys.Add(direction);
+            Hold(Keys.Space, 36);
+            if (twice)
+            {
+                RunFrames(4);
+                Hold(Keys.Space, 36);
+            }
+            RunFrames(30);
+            keys.Remove(direction);
+        }
+
         public void RunFrames(int count)
         {
             for (int i = 0; i < count; i++)

@@ -1,3 +1,4 @@
+using System.Linq;
 using Awardments;
 using AwardmentDataTypes;
 using DLCLib;
@@ -55,6 +56,33 @@ namespace DLCGame.Tests
             }
         }
 
+        /// <summary>
+        /// Walks left against a forest wall's step and double jumps onto it and on over the wall,
+        /// as often as a player might need to.
+        /// </summary>
+        private void ClimbBackOver(float wallX)
+        {
+            for (int i = 0; i < 8 && PlayerX > wallX; i++)
+            {
+                game.Hold(Keys.Left, 30);
+                game.Jump(Keys.Left, true);
+            }
+            Assert.True(PlayerX < wallX);
+        }
+
+        /// <summary>
+        /// Selects the pack in the open store with the arrow keys and buys it.
+        /// </summary>
+        private void Buy(string pack)
+        {
+            StoreScreen store = (StoreScreen)game.Top;
+            int index = DLCManager.Instance.Packs.Values.Where(p => p.State == DLCPackStateEnum.Visible && !p.Data.IsBossDLC).ToList().FindIndex(p => p.Data.Name == pack);
+            for (int i = 0; i < 20 && store.CurrentSelectionIndex != index; i++)
+                game.Tap(store.CurrentSelectionIndex < index ? Keys.Down : Keys.Up);
+            game.Tap(Keys.X);
+            Assert.True(DLCManager.Instance.IsPurchased(pack, false));
+        }
+
         private static bool Awarded(string name)
         {
             return AwardmentManager.Instance.Awardments[name].State == AwardmentState.Awarded;
@@ -75,8 +103,12 @@ namespace DLCGame.Tests
         {
             game.PlayNewGame("dlcquest");
 
-            // The sword comes from the blacksmith's grindstone.
+            // The sword comes from the blacksmith's grindstone; the packs that got the player past
+            // the shop's block and the cave's pillar, from the store. He passed horse armor in town.
             Scene.Player.Inventory.HasSword = true;
+            DLCManager.Instance.SetPackState("movement", DLCPackStateEnum.Purchased);
+            DLCManager.Instance.SetPackState("doublejump", DLCPackStateEnum.Purchased);
+            DLCManager.Instance.UnlockPack("horsearmor", false);
             game.TeleportTo(3960);
             NPC troll = Scene.NPCManager.GetNPCByName("troll");
             for (int i = 0; i < 30 && troll.IsAlive; i++)
@@ -100,11 +132,28 @@ namespace DLCGame.Tests
             Assert.True(Awarded("fakeending"));
             Assert.Equal(DLCPackStateEnum.Visible, DLCManager.Instance.Packs["realending"].State);
 
-            // Bought at the store: the real ending, and armor for the horse.
+            // Back west to the store over the walls the map packs teleport past: the night forest's
+            // and, once the random encounter has sent him to its west end, the forest's.
             game.Tap(Keys.Space);
             game.RunUntil(() => game.Top is DLCGameplayScreen);
-            DLCManager.Instance.SetPackState("realending", DLCPackStateEnum.Purchased);
-            DLCManager.Instance.SetPackState("horsearmor", DLCPackStateEnum.Purchased);
+            game.Hold(Keys.Left, 200);
+            ClimbBackOver(3520);
+            for (int i = 0; i < 60 && !Scene.NISManager.HasControl; i++)
+                game.Hold(Keys.Left, 4);
+            game.RunUntil(() => !Scene.NISManager.HasControl && !Scene.ConversationManager.IsActive && game.Top is DLCGameplayScreen, Keys.Space);
+            ClimbBackOver(2752);
+
+            // The cave is the way the player came. Bought at the store: the real ending, and armor
+            // for the horse.
+            game.TeleportTo(410);
+            game.Tap(Keys.X);
+            game.RunUntil(() => game.Top is StoreScreen, Keys.Space);
+            Buy("realending");
+            Buy("horsearmor");
+            game.Tap(Keys.Escape);
+            game.RunUntil(() => game.Top is DLCGameplayScreen);
+            // East again, past the walls the map packs cross.
+            game.TeleportTo(4600);
             for (int i = 0; i < 40 && !(game.Top is DialogPopup); i++)
                 game.Hold(Keys.Right, 8);
             game.RunUntil(() => game.Top is CreditsScreen, Keys.Space);
