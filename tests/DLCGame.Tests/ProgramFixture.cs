@@ -43,7 +43,7 @@ namespace DLCGame.Tests
             Game.RunOneFrame();
             // The key list the window's key events fill in; Keyboard.GetState reads it.
             keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            RunUntil(() => Top is MainMenuScreen, Keys.Space);
+            RunToMainMenu();
         }
 
         /// <summary>
@@ -59,7 +59,17 @@ namespace DLCGame.Tests
             if (Directory.Exists(Folder.Path))
                 Directory.Delete(Folder.Path, true);
             LoadingScreen.Load(DLCScreenManager.Instance, false, true, null, null, new PressStartScreen(), new LogoScreen());
-            RunUntil(() => Top is MainMenuScreen, Keys.Space);
+            RunToMainMenu();
+        }
+
+        /// <summary>
+        /// Taps Space through the title screens until the main menu is added under the leaving
+        /// title, then only waits: a tap while the title leaves would already choose in the menu.
+        /// </summary>
+        private void RunToMainMenu()
+        {
+            RunUntil(() => DLCScreenManager.Instance.GetScreens().Any(screen => screen is MainMenuScreen), Keys.Space);
+            RunUntil(() => Top is MainMenuScreen);
         }
 
         public GameScreen Top
