@@ -23,11 +23,40 @@ namespace DLCGame.Tests
             { "lfod", new[] { "spawn", "loc_npc_holding", "loc_dlc_colored_text", "loc_fetch_supplies", "loc_dlc_dlcman", "loc_bf_camera", "loc_bf_shopkeep_attack", "loc_bf_shopkeep_gloat", "loc_bf_target_0", "loc_bf_target_9" } },
         };
 
+        /// <summary>
+        /// dlcquest's gates in map pixels, each with the packs that go on sale on the way to it: the
+        /// cave's pillar, the forest wall, the night forest's wall and the ending. The trial refuses
+        /// Psychological, so it is left out.
+        /// </summary>
+        private static readonly (float X, string[] Packs)[] DLCQuestGates =
+        {
+            (1472, new[] { "pause", "movement", "animation", "audio", "checkpoint", "grindstone", "gun", "horsearmor", "tophat", "doublejump" }),
+            (2752, new[] { "pet", "zombie", "map" }),
+            (3520, new[] { "sexy", "nightmap" }),
+            (4784, new[] { "realending" }),
+        };
+
         private readonly ProgramFixture fixture;
 
         public ContentTests(ProgramFixture fixture)
         {
             this.fixture = fixture;
+        }
+
+        [Fact]
+        public void DLCQuestCoinsBeforeEachGateBuyEveryPackOnSaleByThen()
+        {
+            CampaignManager.Instance.SetCampaign("dlcquest");
+            CampaignManager.Instance.LoadCampaign();
+            Scene scene = fixture.NewGame();
+
+            int cost = 0;
+            foreach (var gate in DLCQuestGates)
+            {
+                cost += gate.Packs.Sum(pack => DLCManager.Instance.Packs[pack].Data.Cost);
+                int coins = scene.Coins.Count(coin => coin.GetPhysicsObject().Position.X / Units.MetersPerPixel < gate.X);
+                Assert.True(coins >= cost, coins + " coins before x=" + gate.X + " for " + cost + " in packs");
+            }
         }
 
         [Theory]
