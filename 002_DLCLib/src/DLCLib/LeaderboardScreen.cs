@@ -50,7 +50,7 @@ namespace DLCLib
 		protected SteamUtil.LeaderboardRequestType requestType;
 		protected LeaderboardTypeEnum leaderboardType;
         /// <summary>
-        /// 1-based rank of the first requested entry. Paging moves it in steps of 10.
+        /// 1-based rank of the first requested entry. Paging moves it by one page of ranks.
         /// </summary>
         protected int startIndex;
         protected int maxIndex;
@@ -273,7 +273,8 @@ namespace DLCLib
 		}
 		
         /// <summary>
-        /// Pages forward by 10 ranks unless the last rank is already on screen. The state is set
+        /// Pages forward by one page (5 ranks around the user, otherwise 10) unless the last rank
+        /// is already on screen. The state is set
         /// directly; on the next Update, StartRequest goes through ChangeState, which resets the
         /// timer and the status text.
         /// </summary>
@@ -281,7 +282,7 @@ namespace DLCLib
         {
             if (!isMaxEntryShown)
             {
-                startIndex = startIndex + 10;
+                startIndex = startIndex + (requestType == SteamUtil.LeaderboardRequestType.GlobalAroundUser ? 5 : 10);
 
                 state = StateEnum.StartRequest;
                 SetupEntries();
@@ -289,13 +290,13 @@ namespace DLCLib
         }
 
         /// <summary>
-        /// Pages back by 10 ranks unless rank 1 is already on screen.
+        /// Pages back by one page (5 ranks around the user, otherwise 10) unless rank 1 is already on screen.
         /// </summary>
         protected void GetPreviousEntries(object sender, PlayerIndexEventArgs e)
         {
             if (!isMinEntryShown)
             {
-                startIndex = startIndex - 10;
+                startIndex = startIndex - (requestType == SteamUtil.LeaderboardRequestType.GlobalAroundUser ? 5 : 10);
 
                 state = StateEnum.StartRequest;
                 SetupEntries();
