@@ -189,7 +189,10 @@ namespace DLCLib.Screens
         public void OnInitialLoadComplete(object sender, EventArgs e)
         {
             // Only sets a flag; the actual loading runs later on the update thread in Update.
-            finishedInitialLoad = true;
+            if (isLoading)
+            {
+                finishedInitialLoad = true;
+            }
         }
 
         // We have to wait until certain things are done loading before the entire set of screens has loaded
