@@ -146,11 +146,11 @@ namespace DLCLib.World
                 Property day_prop=null;
                 (objectLayer.Properties).TryGetValue("day", out day_prop);
                 bool dayEnabled = false;
-                bool.TryParse(day_prop.RawValue, out dayEnabled);
+                if (day_prop != null) bool.TryParse(day_prop.RawValue, out dayEnabled);
                 Property night_prop=null;
                 (objectLayer.Properties).TryGetValue("night", out night_prop);
                 bool nightEnabled = false;
-                bool.TryParse(night_prop.RawValue, out nightEnabled);
+                if (night_prop != null) bool.TryParse(night_prop.RawValue, out nightEnabled);
 
                 // A layer is built only when texture, spritesheet and speed are all present.
                 if (spritesheet_prop != null && texture_prop != null && speed_prop != null)
@@ -411,9 +411,9 @@ namespace DLCLib.World
                     Property spawnRateProp;
                     mapObject.Properties.TryGetValue("spawnRate", out spawnRateProp);
                     float spawnRate;
-                    // If parsing fails, TryParse leaves 0. The float is parsed with the current
+                    // If parsing fails, TryParse leaves 0. The float is parsed with the invariant
                     // culture.
-                    float.TryParse(spawnRateProp.RawValue, out spawnRate);
+                    float.TryParse(spawnRateProp.RawValue, NumberStyles.Float, CultureInfo.InvariantCulture, out spawnRate);
 
                     Property numMobsProp;
                     mapObject.Properties.TryGetValue("numMobs", out numMobsProp);
