@@ -47,6 +47,8 @@ namespace GameStateManagement
 
         protected bool waitingForCreditsToEnd;
 
+        private bool outroStarted;
+
         public EndGameScreen()
         {
             interpolators = new InterpolatorCollection();
@@ -374,8 +376,9 @@ namespace GameStateManagement
             }
 
             //Play the outro once the credits have ended
-            if (waitingForCreditsToEnd && DLCLib.DLCScreenManager.Instance.IsEndGameScreenOnTop())
+            if (waitingForCreditsToEnd && !outroStarted && DLCLib.DLCScreenManager.Instance.IsEndGameScreenOnTop())
             {
+                outroStarted = true;
                 Outro();
             }
         }
