@@ -75,6 +75,11 @@ namespace GameStateManagement
         /// </summary>
         protected Boolean waitingForCreditsToEnd;
 
+        /// <summary>
+        /// Set once the outro has begun so it runs only once.
+        /// </summary>
+        private Boolean outroStarted;
+
         #endregion
 
         #region Initialization
@@ -393,8 +398,9 @@ namespace GameStateManagement
 
 
             // True once the credits screen has left and this screen is on top again.
-            if (waitingForCreditsToEnd && DLCScreenManager.Instance.IsEndGameScreenOnTop())
+            if (waitingForCreditsToEnd && !outroStarted && DLCScreenManager.Instance.IsEndGameScreenOnTop())
             {
+                outroStarted = true;
                 Outro();
             }
         }
