@@ -70,9 +70,9 @@ namespace GameStateManagement
             if (input.IsMenuUp(ControllingPlayer))
             {
                 bool validEntry = false;
-                // This loop only ends on a selectable entry. If no entry is selectable it never
-                // ends, and an empty list throws on the index.
-                while (!validEntry)
+                int tries = 0;
+                // This loop stops on a selectable entry, or after trying each entry once.
+                while (!validEntry && tries++ < menuEntries.Count)
                 {
                     selectedEntry--;
 
@@ -89,7 +89,8 @@ namespace GameStateManagement
             if (input.IsMenuDown(ControllingPlayer))
             {
                 bool validEntry = false;
-                while (!validEntry)
+                int tries = 0;
+                while (!validEntry && tries++ < menuEntries.Count)
                 {
                     selectedEntry++;
 
