@@ -82,7 +82,7 @@ namespace GameStateManagement
                 {
                     // Reaching the end counts as an accept by the controlling player, with no
                     // input needed.
-                    OnAccept(ScreenManager.Instance.GetControllingPlayer().Value);
+                    OnAccept(ControllingPlayer ?? ScreenManager.Instance.GetControllingPlayer() ?? PlayerIndex.One);
                 });
         }
 
