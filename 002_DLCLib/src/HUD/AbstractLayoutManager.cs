@@ -59,7 +59,7 @@ namespace HUD
 
         public void SetPosition(Vector2 pos)
         {
-            var newSafeAreaOffset = new Point(ClientArea.X - SafeArea.X, ClientArea.Y - SafeArea.Y);
+            var newSafeAreaOffset = new Point(SafeArea.X - ClientArea.X, SafeArea.Y - ClientArea.Y);
             ClientArea = new Rectangle((int)pos.X, (int)pos.Y, ClientArea.Width, ClientArea.Height);
             SafeArea = new Rectangle((int)pos.X + newSafeAreaOffset.X, (int)pos.Y + newSafeAreaOffset.Y, SafeArea.Width, SafeArea.Height);
         }
