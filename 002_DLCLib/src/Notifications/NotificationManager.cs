@@ -224,7 +224,7 @@ namespace Notifications
                 return;
             }
             // Draw is skipped while the icon texture is disposed.
-            if (currentNotification.Texture.IsDisposed)
+            if (currentNotification.Texture != null && currentNotification.Texture.IsDisposed)
             {
                 return;
             }
