@@ -306,7 +306,7 @@ namespace Particles
         public void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
             SpriteBatch sb = spriteBatch;
-            sb.Begin();
+            sb.Begin(SpriteSortMode.Deferred, blendState);
             DrawParticles(sb);
             sb.End();
         }
