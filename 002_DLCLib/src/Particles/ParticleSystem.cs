@@ -228,7 +228,7 @@ namespace Particles
         {
             SpriteBatch spriteToUse = spriteBatch;
 
-            spriteToUse.Begin();
+            spriteToUse.Begin(SpriteSortMode.Deferred, blendState);
             DrawParticles(spriteToUse);
             spriteToUse.End();
         }
