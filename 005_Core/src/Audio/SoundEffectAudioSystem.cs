@@ -190,8 +190,8 @@ namespace Core.Audio
 								fromValue: 1.0f,
 								toValue: 0.0f,
 								duration: fadeDuration,
-								onStep: step => fadingOutMusic.Volume = step.Value * startVolume,
-								onComplete: complete => fadingOutMusic.Stop()
+								onStep: step => { if (fadingOutMusic != currentMusicInstance) fadingOutMusic.Volume = step.Value * startVolume; },
+								onComplete: complete => { if (fadingOutMusic != currentMusicInstance) fadingOutMusic.Stop(); }
 							);
 						}
 
