@@ -125,9 +125,13 @@ namespace Core.Audio
             Cue cue = this.soundBank.GetCue(name);
 
             // A new cue is fetched even when nothing is played. The same song name keeps playing
-            // unless restart is true. Restarting starts a second cue without stopping the old one.
+            // unless restart is true. Restarting stops the old cue before the new one starts.
             if( restart || this.CurrentSongCue == null || !this.CurrentSongCue.Name.Equals(name))
             {
+                if (this.CurrentSongCue != null)
+                {
+                    this.CurrentSongCue.Stop(AudioStopOptions.AsAuthored);
+                }
                 cue.Play();
                 this.CurrentSongCue = cue;
             }
