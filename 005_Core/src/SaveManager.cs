@@ -254,11 +254,13 @@ namespace Core
 			// This is done every frame because the game can still run without user input.
 			if (this.userCancelledSaveDeviceSelection && !this.notifiedUserAboutStorageCancelled)
 			{
+				this.notifiedUserAboutStorageCancelled = true;
 				ShowStorageDisabled();
 			}
 			else if (this.storageErrorOccurred && !this.notifiedUserAboutStorageError)
 			{
 				// Only prompt the user once about the error.
+				this.notifiedUserAboutStorageError = true;
 				this.ShowStorageError();
 			}
 		}
