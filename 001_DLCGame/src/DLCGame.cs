@@ -294,6 +294,9 @@ namespace DLCGame
             }
             catch (Exception e)
             {
+                // The scene's off-screen target is let go, so this frame can be presented and the
+                // crash screen drawn on the window.
+                graphics.GraphicsDevice.SetRenderTarget(null);
                 if (!handledException)
                 {
                     Console.WriteLine("Handled critical exception in Game.Draw(): {0} \n {1}", e.ToString(), e.StackTrace);
