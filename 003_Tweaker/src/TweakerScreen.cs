@@ -113,9 +113,10 @@ namespace Tweaker
 			if (input.IsMenuUp(ControllingPlayer))
 			{
 				bool validEntry = false;
-				// The search loops until it reaches a selectable entry, wrapping at the ends. If
-				// no entry were selectable this would never end.
-				while (!validEntry)
+				int tries = 0;
+				// The search loops until it reaches a selectable entry, wrapping at the ends, or
+				// until it has tried each entry once.
+				while (!validEntry && tries++ < MenuEntries.Count)
 				{
 					selectedEntry--;
 					if (selectedEntry < 0)
@@ -126,7 +127,8 @@ namespace Tweaker
 			if (input.IsMenuDown(ControllingPlayer))
 			{
 				bool validEntry = false;
-				while (!validEntry)
+				int tries = 0;
+				while (!validEntry && tries++ < MenuEntries.Count)
 				{
 					selectedEntry++;
 					if (selectedEntry >= MenuEntries.Count)
