@@ -45,7 +45,7 @@ namespace HUD
             // The container background and border are drawn behind the sprite.
             base.Draw(gameTime, spriteBatch);
 
-            if (Visible)
+            if (Visible && Texture != null)
             {
                 // The origin is the source centre, so offsetting by origin*scale puts the sprite's
                 // centre at the icon's centre. ScaleModifier then grows or shrinks it about that
