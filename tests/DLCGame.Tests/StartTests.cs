@@ -63,10 +63,18 @@ namespace DLCGame.Tests
         private class BrokenScreen : GameScreen
         {
             public int Updates;
+            public bool BreaksInDraw;
 
             public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
             {
                 Updates++;
+                if (!BreaksInDraw)
+                    throw new InvalidOperationException("A screen broke on purpose");
+                base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
+            }
+
+            public override void Draw(GameTime gameTime)
+            {
                 throw new InvalidOperationException("A screen broke on purpose");
             }
         }
@@ -239,12 +247,14 @@ namespace DLCGame.Tests
             }
         }
 
-        [Fact]
-        public void ErrorInAScreenShowsTheCrashScreenAndWritesErrLogBesideTheProgram()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ErrorInAScreenShowsTheCrashScreenAndWritesErrLogBesideTheProgram(bool inDraw)
         {
             string errLog = Path.Combine(Path.GetDirectoryName(typeof(global::DLCGame.DLCGame).Assembly.Location), "err.log");
             File.Delete(errLog);
-            var broken = new BrokenScreen();
+            var broken = new BrokenScreen() { BreaksInDraw = inDraw };
             DLCScreenManager.Instance.AddScreen(broken, PlayerIndex.One);
             try
             {
@@ -257,7 +267,9 @@ namespace DLCGame.Tests
                 Assert.StartsWith("A screen broke on purpose", crash.Callstack);
                 string written = File.ReadAllText(errLog);
                 Assert.Contains(crash.TitleMessage, written);
-                Assert.Contains("BrokenScreen.Update", written);
+                Assert.Contains(inDraw ? "BrokenScreen.Draw" : "BrokenScreen.Update", written);
+                // The crash screen draws on the window, not into the scene's off-screen target.
+                Assert.Empty(fixture.Game.GraphicsDevice.GetRenderTargets());
             }
             finally
             {
