@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Awardments;
 using AwardmentDataTypes;
 using DLCLib;
@@ -236,6 +237,10 @@ namespace DLCGame.Tests
 
             game.RunUntil(() => game.Top is EndGameScreen);
             game.RunUntil(() => game.Top is CreditsScreen, null, 3000);
+            // Once the credits leave, the ending fades to black before the menu and stats come.
+            var ending = DLCScreenManager.Instance.GetScreens().OfType<EndGameScreen>().Single();
+            FieldInfo fade = typeof(EndGameScreen).GetField("fadeToBlackAmount", BindingFlags.NonPublic | BindingFlags.Instance);
+            game.RunUntil(() => (float)fade.GetValue(ending) > 0.9f, null, 4000);
             AssertStatsShowRank();
             Assert.True(Awarded("finishedgame"));
         }
