@@ -115,22 +115,22 @@ namespace GameStateManagement
             // ControllingPlayer must have a value here, or .Value throws.
             int index = (int)ControllingPlayer.Value;
             GamePadState gamePadState = input.CurrentGamePadStates[index];
-            bool flag1 = false;
+            bool gamePadDisconnected = false;
             if (!gamePadState.IsConnected && input.GamePadWasConnected[index])
-                flag1 = true;
-            bool flag2 = false;
+                gamePadDisconnected = true;
+            bool altHeldOrGuideVisible = false;
             if (input.CurrentKeyboardState.IsKeyDown(Keys.LeftAlt) || input.CurrentKeyboardState.IsKeyDown(Keys.RightAlt))
             {
-                flag2 = true;
+                altHeldOrGuideVisible = true;
             }
             if (Guide.IsVisible)
             {
-                flag2 = true;
+                altHeldOrGuideVisible = true;
             }
             // Scrolling pauses while the controlling pad has just been disconnected, either Alt
             // key is held, the Guide is showing, or the game is inactive. This is decided again on
             // every input pass.
-            if (flag1 || flag2 || !this.ScreenManager.Game.IsActive)
+            if (gamePadDisconnected || altHeldOrGuideVisible || !this.ScreenManager.Game.IsActive)
             {
                 shouldScroll = false;
             }
