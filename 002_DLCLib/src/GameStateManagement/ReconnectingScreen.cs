@@ -21,30 +21,30 @@ namespace GameStateManagement
         protected InterpolatorCollection interpolators;
 
         public delegate string GetMessageForTick( int tickNum );
-        GetMessageForTick dl;
+        GetMessageForTick tickHandlers;
         public event GetMessageForTick OnTick
         {
 
             add
             {
-                // Retries until no other thread has changed dl between the read and the swap, so
-                // concurrent subscribers are never lost.
-                GetMessageForTick l, c;
+                // Retries until no other thread has changed tickHandlers between the read and the
+                // swap, so concurrent subscribers are never lost.
+                GetMessageForTick current, changed;
                 do
                 {
-                    l = dl;
-                    c = (GetMessageForTick)Delegate.Combine(l, value);
-                } while (System.Threading.Interlocked.CompareExchange<GetMessageForTick>(ref (dl), c, l) != l);
+                    current = tickHandlers;
+                    changed = (GetMessageForTick)Delegate.Combine(current, value);
+                } while (System.Threading.Interlocked.CompareExchange<GetMessageForTick>(ref (tickHandlers), changed, current) != current);
             }
 
             remove
             {
-                GetMessageForTick l, c;
+                GetMessageForTick current, changed;
                 do
                 {
-                    l = dl;
-                    c = (GetMessageForTick)Delegate.Remove(l, value);
-                } while (System.Threading.Interlocked.CompareExchange<GetMessageForTick>(ref (dl), c, l) != l);
+                    current = tickHandlers;
+                    changed = (GetMessageForTick)Delegate.Remove(current, value);
+                } while (System.Threading.Interlocked.CompareExchange<GetMessageForTick>(ref (tickHandlers), changed, current) != current);
             }
         }
 
@@ -74,8 +74,8 @@ namespace GameStateManagement
                 {
                     // With several handlers, the multicast call returns only the last handler's
                     // string.
-                    if (dl != null)
-                        SetData( dl((int)step.Value) );
+                    if (tickHandlers != null)
+                        SetData( tickHandlers((int)step.Value) );
                     container.Layout();
                 },
                 (end) =>
