@@ -19,30 +19,30 @@ namespace Core
 			{
 				// This is a lock-free add. It retries until CompareExchange confirms that no other
 				// thread replaced the handler between the read and the write.
-				EventHandler<EventArgs> eventHandler = this.enabledChanged;
-				EventHandler<EventArgs> eventHandler2;
+				EventHandler<EventArgs> observed = this.enabledChanged;
+				EventHandler<EventArgs> expected;
 
 				do
 				{
-					eventHandler2 = eventHandler;
-					EventHandler<EventArgs> value2 = (EventHandler<EventArgs>)Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.enabledChanged, value2, eventHandler2);
+					expected = observed;
+					EventHandler<EventArgs> updated = (EventHandler<EventArgs>)Delegate.Combine(expected, value);
+					observed = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.enabledChanged, updated, expected);
 				}
-				while (eventHandler != eventHandler2);
+				while (observed != expected);
 			}
 			remove
 			{
-				EventHandler<EventArgs> eventHandler = this.enabledChanged;
-				EventHandler<EventArgs> eventHandler2;
+				EventHandler<EventArgs> observed = this.enabledChanged;
+				EventHandler<EventArgs> expected;
 
 				do
 				{
-					eventHandler2 = eventHandler;
+					expected = observed;
 					// The same retry loop as in add, using Delegate.Remove.
-					EventHandler<EventArgs> value2 = (EventHandler<EventArgs>)Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.enabledChanged, value2, eventHandler2);
+					EventHandler<EventArgs> updated = (EventHandler<EventArgs>)Delegate.Remove(expected, value);
+					observed = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.enabledChanged, updated, expected);
 				}
-				while (eventHandler != eventHandler2);
+				while (observed != expected);
 			}
 		}
 
@@ -51,29 +51,29 @@ namespace Core
 		{
 			add
 			{
-				EventHandler<EventArgs> eventHandler = this.updateOrderChanged;
-				EventHandler<EventArgs> eventHandler2;
+				EventHandler<EventArgs> observed = this.updateOrderChanged;
+				EventHandler<EventArgs> expected;
 
 				do
 				{
-					eventHandler2 = eventHandler;
-					EventHandler<EventArgs> value2 = (EventHandler<EventArgs>)Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.updateOrderChanged, value2, eventHandler2);
+					expected = observed;
+					EventHandler<EventArgs> updated = (EventHandler<EventArgs>)Delegate.Combine(expected, value);
+					observed = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.updateOrderChanged, updated, expected);
 				}
-				while (eventHandler != eventHandler2);
+				while (observed != expected);
 			}
 			remove
 			{
-				EventHandler<EventArgs> eventHandler = this.updateOrderChanged;
-				EventHandler<EventArgs> eventHandler2;
+				EventHandler<EventArgs> observed = this.updateOrderChanged;
+				EventHandler<EventArgs> expected;
 
 				do
 				{
-					eventHandler2 = eventHandler;
-					EventHandler<EventArgs> value2 = (EventHandler<EventArgs>)Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.updateOrderChanged, value2, eventHandler2);
+					expected = observed;
+					EventHandler<EventArgs> updated = (EventHandler<EventArgs>)Delegate.Remove(expected, value);
+					observed = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.updateOrderChanged, updated, expected);
 				}
-				while (eventHandler != eventHandler2);
+				while (observed != expected);
 			}
 		}
 		#endregion

@@ -27,29 +27,29 @@ namespace Core.Audio
 		{
 			add
 			{
-				EventHandler<EventArgs> eventHandler = this.enabledChanged;
-				EventHandler<EventArgs> eventHandler2;
+				EventHandler<EventArgs> observed = this.enabledChanged;
+				EventHandler<EventArgs> expected;
 
 				do
 				{
-					eventHandler2 = eventHandler;
-					EventHandler<EventArgs> value2 = (EventHandler<EventArgs>)Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.enabledChanged, value2, eventHandler2);
+					expected = observed;
+					EventHandler<EventArgs> updated = (EventHandler<EventArgs>)Delegate.Combine(expected, value);
+					observed = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.enabledChanged, updated, expected);
 				}
-				while (eventHandler != eventHandler2);
+				while (observed != expected);
 			}
 			remove
 			{
-				EventHandler<EventArgs> eventHandler = this.enabledChanged;
-				EventHandler<EventArgs> eventHandler2;
+				EventHandler<EventArgs> observed = this.enabledChanged;
+				EventHandler<EventArgs> expected;
 
 				do
 				{
-					eventHandler2 = eventHandler;
-					EventHandler<EventArgs> value2 = (EventHandler<EventArgs>)Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.enabledChanged, value2, eventHandler2);
+					expected = observed;
+					EventHandler<EventArgs> updated = (EventHandler<EventArgs>)Delegate.Remove(expected, value);
+					observed = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.enabledChanged, updated, expected);
 				}
-				while (eventHandler != eventHandler2);
+				while (observed != expected);
 			}
 		}
 
@@ -58,29 +58,29 @@ namespace Core.Audio
 		{
 			add
 			{
-				EventHandler<EventArgs> eventHandler = this.updateOrderChanged;
-				EventHandler<EventArgs> eventHandler2;
+				EventHandler<EventArgs> observed = this.updateOrderChanged;
+				EventHandler<EventArgs> expected;
 
 				do
 				{
-					eventHandler2 = eventHandler;
-					EventHandler<EventArgs> value2 = (EventHandler<EventArgs>)Delegate.Combine(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.updateOrderChanged, value2, eventHandler2);
+					expected = observed;
+					EventHandler<EventArgs> updated = (EventHandler<EventArgs>)Delegate.Combine(expected, value);
+					observed = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.updateOrderChanged, updated, expected);
 				}
-				while (eventHandler != eventHandler2);
+				while (observed != expected);
 			}
 			remove
 			{
-				EventHandler<EventArgs> eventHandler = this.updateOrderChanged;
-				EventHandler<EventArgs> eventHandler2;
+				EventHandler<EventArgs> observed = this.updateOrderChanged;
+				EventHandler<EventArgs> expected;
 
 				do
 				{
-					eventHandler2 = eventHandler;
-					EventHandler<EventArgs> value2 = (EventHandler<EventArgs>)Delegate.Remove(eventHandler2, value);
-					eventHandler = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.updateOrderChanged, value2, eventHandler2);
+					expected = observed;
+					EventHandler<EventArgs> updated = (EventHandler<EventArgs>)Delegate.Remove(expected, value);
+					observed = Interlocked.CompareExchange<EventHandler<EventArgs>>(ref this.updateOrderChanged, updated, expected);
 				}
-				while (eventHandler != eventHandler2);
+				while (observed != expected);
 			}
 		}
 		#endregion
