@@ -382,18 +382,18 @@ namespace GameStateManagement
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
             // update stuff here
-            float elapsedMillis = (float)gameTime.ElapsedGameTime.TotalSeconds;
+            float elapsedSeconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
             // update interpolators
-            interpolators.Update(elapsedMillis);
-            timers.Update(elapsedMillis);
+            interpolators.Update(elapsedSeconds);
+            timers.Update(elapsedSeconds);
 
             // update sprites
             foreach (var sprite in sprites)
             {
                 // update position
-                sprite.Position += sprite.Velocity * elapsedMillis;
-                sprite.Rotation += sprite.RotationSpeed * elapsedMillis;
+                sprite.Position += sprite.Velocity * elapsedSeconds;
+                sprite.Rotation += sprite.RotationSpeed * elapsedSeconds;
             }
 
 
