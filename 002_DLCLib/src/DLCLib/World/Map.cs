@@ -672,9 +672,9 @@ namespace DLCLib.World
             }
 
             Property unfinished;
-            bool finishedUnfinished = tileLayer.Properties.TryGetValue("unfinished", out unfinished);
+            bool hasUnfinishedProperty = tileLayer.Properties.TryGetValue("unfinished", out unfinished);
             Property finished;
-            bool finishedFinished = tileLayer.Properties.TryGetValue("finished", out finished);
+            bool hasFinishedProperty = tileLayer.Properties.TryGetValue("finished", out finished);
 
             for (int x = 0; x < tileLayer.Width; ++x)
             {
@@ -690,7 +690,7 @@ namespace DLCLib.World
                 }
             }
 
-            if (finishedUnfinished && bool.Parse(unfinished.RawValue))
+            if (hasUnfinishedProperty && bool.Parse(unfinished.RawValue))
             {
                 // A larger LayerDepth is further back. For example, with background 0.9 and
                 // foreground 0.1, a layer at 0.9 or above is background, one at 0.5 is midground,
@@ -708,7 +708,7 @@ namespace DLCLib.World
                     unfinishedForegroundLayers.Add(layer);
                 }
             }
-            else if (finishedFinished && bool.Parse(finished.RawValue))
+            else if (hasFinishedProperty && bool.Parse(finished.RawValue))
             {
                 if (tileLayer.LayerDepth >= backgroundLayerDepth)
                 {
@@ -743,11 +743,11 @@ namespace DLCLib.World
         protected void ConstructCollisionLayerFromTiledMap(TiledLib.TileLayer collisionLayer)
         {
             Property unfinished;
-            bool finishedUnfinished = collisionLayer.Properties.TryGetValue("unfinished", out unfinished);
+            bool hasUnfinishedProperty = collisionLayer.Properties.TryGetValue("unfinished", out unfinished);
             Property finished;
-            bool finishedFinished = collisionLayer.Properties.TryGetValue("finished", out finished);
-            bool isUnfinished = finishedUnfinished && bool.Parse(unfinished.RawValue);
-            bool isFinished = finishedFinished && bool.Parse(finished.RawValue);
+            bool hasFinishedProperty = collisionLayer.Properties.TryGetValue("finished", out finished);
+            bool isUnfinished = hasUnfinishedProperty && bool.Parse(unfinished.RawValue);
+            bool isFinished = hasFinishedProperty && bool.Parse(finished.RawValue);
 
             for (int x = 0; x < collisionLayer.Width; ++x)
             {
