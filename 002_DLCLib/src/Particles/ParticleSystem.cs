@@ -220,17 +220,14 @@ namespace Particles
         /// </summary>
         public void Draw(GameTime gameTime, SpriteBatch spriteBatch, DepthStencilState depthState)
         {
-            SpriteBatch spriteToUse = spriteBatch;
-            DrawParticles(spriteToUse);
+            DrawParticles(spriteBatch);
         }
 
         public void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
-            SpriteBatch spriteToUse = spriteBatch;
-
-            spriteToUse.Begin(SpriteSortMode.Deferred, blendState);
-            DrawParticles(spriteToUse);
-            spriteToUse.End();
+            spriteBatch.Begin(SpriteSortMode.Deferred, blendState);
+            DrawParticles(spriteBatch);
+            spriteBatch.End();
         }
 
         public void DrawParticles(SpriteBatch spriteToUse)
@@ -254,18 +251,18 @@ namespace Particles
 
                     // This is the fraction of life used, from 0 up to just under 1, since
                     // particles expire at Lifetime.
-                    float timeThingy = p.TimeSinceStart / p.Lifetime;
+                    float lifeFraction = p.TimeSinceStart / p.Lifetime;
 
                     float alpha = 1;
                     if (p.FadeInFadeOut)
                     {
                         // This parabola is 0 at birth and death and peaks at 1 at half life. At
                         // 0.25 it gives 0.75.
-                        alpha = 4 * timeThingy * (1 - timeThingy);
+                        alpha = 4 * lifeFraction * (1 - lifeFraction);
                     }
                     else
                     {
-                        alpha = (1 - timeThingy);
+                        alpha = (1 - lifeFraction);
                     }
 
 
@@ -278,7 +275,7 @@ namespace Particles
                     }
 
                     // normal drawing
-                    float drawScale = p.Scale * (.75f + (.25f * timeThingy));
+                    float drawScale = p.Scale * (.75f + (.25f * lifeFraction));
                     spriteToUse.Draw(spriteSheet.Texture, p.Position,
                         p.SpriteRect, drawTint,
                         p.Rotation, origin, drawScale, SpriteEffects.None, 0.0f);
