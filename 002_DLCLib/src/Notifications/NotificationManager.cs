@@ -114,36 +114,36 @@ namespace Notifications
             SetupComponent();
             // The sound is delayed half a second after the slide-in begins. The lambda reads
             // currentNotification when the timer fires, not when it is created.
-            timers.Create(0.5f, false, (Action<Timer>)(soundDelay =>
+            timers.Create(0.5f, false, soundDelay =>
             {
                 DLCAudioManager.Instance.PlaySound(currentNotification.CueName);
-            }));
+            });
             // Eases the X offset from -1000 to 0 over one second, quadratically. With the base X
             // of 128, the box starts at X=-872.
-            currentNotificationInterpolator = interpolators.Create(-1000f, 0.0f, 1f, InterpolatorScales.Quadratic, (Action<Interpolator>)(introStep =>
+            currentNotificationInterpolator = interpolators.Create(-1000f, 0.0f, 1f, InterpolatorScales.Quadratic, introStep =>
             {
                 positionOffset = new Vector2(1, 0) * introStep.Value;
-            }), (Action<Interpolator>)(onComplete =>
+            }, onComplete =>
             {
                 OnIntroComplete();
-            }));
+            });
         }
 
         protected void OnIntroComplete()
         {
             // After the hold, the outro eases from 0 to -1500 over one second, quartically, which
             // ends further left than the intro's -1000 start.
-            currentNotificationTimer = timers.Create(NotificationManager.NOTIFICATION_TIME, false, (Action<Timer>)(done =>
+            currentNotificationTimer = timers.Create(NotificationManager.NOTIFICATION_TIME, false, done =>
             {
-                currentNotificationInterpolator = interpolators.Create(0f, -1500f, 1f, InterpolatorScales.Quartic, (Action<Interpolator>)(outroStep =>
+                currentNotificationInterpolator = interpolators.Create(0f, -1500f, 1f, InterpolatorScales.Quartic, outroStep =>
                 {
                     positionOffset = new Vector2(1, 0) * outroStep.Value;
-                }), (Action<Interpolator>)(onComplete =>
+                }, onComplete =>
                 {
                     OnOutroComplete();
-                })
+                }
                 );
-            }));
+            });
         }
 
         protected void OnOutroComplete()
