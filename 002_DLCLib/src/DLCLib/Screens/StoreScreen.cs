@@ -90,13 +90,13 @@ namespace DLCLib.Screens
             scissorState.ScissorTestEnable = true;
             bool isUsingGamepad = DLCInputManager.Instance.IsUsingGamepad;
             SpriteSheet spriteSheet = Singleton<SceneManager>.Instance.CurrentScene.AssetManager.DLCSpriteSheet;
-            SpriteSheet spriteSheet2 = Singleton<SceneManager>.Instance.CurrentScene.HUDManager.SpriteSheet;
+            SpriteSheet hudSpriteSheet = Singleton<SceneManager>.Instance.CurrentScene.HUDManager.SpriteSheet;
             font = Singleton<DLCContentManager>.Instance.Load<SpriteFont>(System.IO.Path.Combine("font", "storeFont"));
             titleFont = Singleton<DLCContentManager>.Instance.Load<SpriteFont>(System.IO.Path.Combine("font", "storeTitleFont"));
             // The height of a "W" in the store font sets the line height for the single-line text
             // boxes below.
-            Vector2 vector = font.MeasureString("W");
-            Vector2 vector2 = titleFont.MeasureString("W");
+            Vector2 fontSize = font.MeasureString("W");
+            Vector2 titleFontSize = titleFont.MeasureString("W");
             storeContainer = new HUDStackContainer(new Vector2(1100f, 625f), true);
             storeContainer.BackgroundColor = ColorUtil.StoreBackground;
             storeContainer.HasBorder = true;
@@ -121,7 +121,7 @@ namespace DLCLib.Screens
             {
                 closeKeyText = new HUDKeyText(font, InputAction.Action);
                 closeKeyText.SetKey(Keys.Escape);
-                closeText = new HUDText(font, new Vector2(10f, vector.Y));
+                closeText = new HUDText(font, new Vector2(10f, fontSize.Y));
                 closeText.Tint = ColorUtil.DLCPackDescriptionText;
                 closeText.TextDropShadowColor = ColorUtil.DLCPackDescriptionTextShadow;
                 closeText.HasTextDropShadow = true;
@@ -161,8 +161,8 @@ namespace DLCLib.Screens
             // The trigger icons appear on both sides only for a gamepad. The keyboard shows a
             // single Tab key hint on the left.
             tabContainer = new HUDStackContainer(new Vector2(728f, 64f), false);
-            float num = 250f;
-            availableTabText = new HUDText(font, new Vector2(num, vector.Y));
+            float tabTextWidth = 250f;
+            availableTabText = new HUDText(font, new Vector2(tabTextWidth, fontSize.Y));
             availableTabText.TextAlignment = HUDText.TextAlignmentEnum.Center;
             availableTabText.Tint = ColorUtil.DLCPackDescriptionText;
             availableTabText.TextDropShadowColor = ColorUtil.DLCPackDescriptionTextShadow;
@@ -172,7 +172,7 @@ namespace DLCLib.Screens
             availableTabText.BorderThickness = 3f;
             availableTabText.HasBorder = true;
             availableTabText.Append("Available DLC");
-            purchasedTabText = new HUDText(font, new Vector2(num, vector.Y));
+            purchasedTabText = new HUDText(font, new Vector2(tabTextWidth, fontSize.Y));
             purchasedTabText.TextAlignment = HUDText.TextAlignmentEnum.Center;
             purchasedTabText.Tint = ColorUtil.DLCPackDescriptionText;
             purchasedTabText.TextDropShadowColor = ColorUtil.DLCPackDescriptionTextShadow;
@@ -183,11 +183,11 @@ namespace DLCLib.Screens
             purchasedTabText.HasBorder = true;
             purchasedTabText.Append("Purchased DLC");
             leftTriggerIcon = new HUDIcon(new Vector2(64f));
-            leftTriggerIcon.Texture = spriteSheet2.Texture;
-            leftTriggerIcon.SourceRectangle = spriteSheet2.SourceRectangle("button_lt");
+            leftTriggerIcon.Texture = hudSpriteSheet.Texture;
+            leftTriggerIcon.SourceRectangle = hudSpriteSheet.SourceRectangle("button_lt");
             rightTriggerIcon = new HUDIcon(new Vector2(64f));
-            rightTriggerIcon.Texture = spriteSheet2.Texture;
-            rightTriggerIcon.SourceRectangle = spriteSheet2.SourceRectangle("button_rt");
+            rightTriggerIcon.Texture = hudSpriteSheet.Texture;
+            rightTriggerIcon.SourceRectangle = hudSpriteSheet.SourceRectangle("button_rt");
             leftSwitchTabKeyText = new HUDKeyText(font, InputAction.MoveLeft);
             leftSwitchTabKeyText.SetKey(Keys.Tab);
             rightSwitchTabKeyText = new HUDKeyText(font, InputAction.MoveLeft);
@@ -251,7 +251,7 @@ namespace DLCLib.Screens
             {
                 AlignmentType = Alignment.CenterRight, HorizontalPad = -5f
             });
-            noDLCAvailableText = new HUDText(font, new Vector2(num, vector.Y));
+            noDLCAvailableText = new HUDText(font, new Vector2(tabTextWidth, fontSize.Y));
             noDLCAvailableText.TextAlignment = HUDText.TextAlignmentEnum.Center;
             noDLCAvailableText.Tint = ColorUtil.DLCPackDescriptionText;
             noDLCAvailableText.TextDropShadowColor = ColorUtil.DLCPackDescriptionTextShadow;
@@ -434,11 +434,10 @@ namespace DLCLib.Screens
             if (currentSelectionIndex >= 0 && currentSelectionIndex < dlcMenuEntries.Count)
             {
                 detailPanel.Visible = true;
-                DLCMenuEntry dLCMenuEntry = dlcMenuEntries[currentSelectionIndex];
-                DLCPackMenuEntry dLCPackMenuEntry = dLCMenuEntry as DLCPackMenuEntry;
-                if (dLCPackMenuEntry != null)
+                DLCPackMenuEntry packEntry = dlcMenuEntries[currentSelectionIndex] as DLCPackMenuEntry;
+                if (packEntry != null)
                 {
-                    detailPanel.SetData(dLCPackMenuEntry.Pack);
+                    detailPanel.SetData(packEntry.Pack);
                 }
             }
             else
@@ -510,10 +509,10 @@ namespace DLCLib.Screens
 
         public void ToggleSelectedPack(object sender, PlayerIndexEventArgs e)
         {
-            DLCPackMenuEntry dLCPackMenuEntry = (DLCPackMenuEntry)sender;
+            DLCPackMenuEntry packEntry = (DLCPackMenuEntry)sender;
             // Only the named pack has a toggle effect, which flips the player's post-effects
             // preference. Selecting any other purchased pack does nothing.
-            switch (dLCPackMenuEntry.Pack.Data.Name)
+            switch (packEntry.Pack.Data.Name)
             {
                 case "hdbrown":
                     Singleton<SceneManager>.Instance.CurrentScene.Player.Inventory.ArePostFXDesired = !Singleton<SceneManager>.Instance.CurrentScene.Player.Inventory.ArePostFXDesired;
@@ -526,10 +525,10 @@ namespace DLCLib.Screens
             float y = bodyContainer.Position.Y;
             // The first four entries (indices 0 to 3) keep the list at the top. After that, each
             // step scrolls by one entry, so index 5 scrolls by 2 rows.
-            int num = ((currentSelectionIndex <= 3) ? 0 : (currentSelectionIndex - 3));
+            int rowsScrolled = ((currentSelectionIndex <= 3) ? 0 : (currentSelectionIndex - 3));
             // Each row is 80 plus VERT_PADDING, which is 90 at the default padding. Index 5
             // therefore puts the target 180 above the body's top.
-            targetHeight = y - (float)num * (VERT_PADDING + 80f);
+            targetHeight = y - (float)rowsScrolled * (VERT_PADDING + 80f);
         }
 
         protected void SnapToTargetPosition()
@@ -542,14 +541,14 @@ namespace DLCLib.Screens
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
             // Scroll speed is at most 8 pixels per update. Math.Min stops the last step from
             // overshooting targetHeight.
-            float num = 8f;
+            float maxScrollStep = 8f;
             if (scrollContainer.Position.Y < targetHeight)
             {
-                scrollContainer.SetPosition(new Vector2(scrollContainer.Position.X, scrollContainer.Position.Y + Math.Min(targetHeight - scrollContainer.Position.Y, num)));
+                scrollContainer.SetPosition(new Vector2(scrollContainer.Position.X, scrollContainer.Position.Y + Math.Min(targetHeight - scrollContainer.Position.Y, maxScrollStep)));
             }
             else if (scrollContainer.Position.Y > targetHeight)
             {
-                scrollContainer.SetPosition(new Vector2(scrollContainer.Position.X, scrollContainer.Position.Y - Math.Min(scrollContainer.Position.Y - targetHeight, num)));
+                scrollContainer.SetPosition(new Vector2(scrollContainer.Position.X, scrollContainer.Position.Y - Math.Min(scrollContainer.Position.Y - targetHeight, maxScrollStep)));
             }
             scrollContainer.Layout();
         }
@@ -560,7 +559,7 @@ namespace DLCLib.Screens
             // The clip rectangle starts at 95% of the list's X and spans 110% of its width, so the
             // list is trimmed to the body area's vertical bounds while leaving some horizontal
             // slack around the entries.
-            Rectangle scissorRectangle = new Rectangle((int)((float)scrollContainer.Position.X * 0.95f), (int)bodyContainer.Position.Y, (int)((float)scrollContainer.Size.X * 1.1f), (int)bodyContainer.Size.Y);
+            Rectangle scissorRectangle = new Rectangle((int)(scrollContainer.Position.X * 0.95f), (int)bodyContainer.Position.Y, (int)(scrollContainer.Size.X * 1.1f), (int)bodyContainer.Size.Y);
             Singleton<RenderManager>.Instance.GraphicsDevice.ScissorRectangle = scissorRectangle;
             Singleton<RenderManager>.Instance.GraphicsDevice.RasterizerState = scissorState;
             ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, scissorState);
