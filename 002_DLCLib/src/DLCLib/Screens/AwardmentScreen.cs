@@ -192,33 +192,33 @@ namespace DLCLib.Screens
             if (isInputEnabled)
             {
                 PlayerIndex playerIndex;
-                foreach (MenuInput mi in menuInputs)
+                foreach (MenuInput menuInput in menuInputs)
                 {
-                    if (mi != null)
+                    if (menuInput != null)
                     {
-                        foreach (Buttons button in mi.Buttons)
+                        foreach (Buttons button in menuInput.Buttons)
                         {
                             if (input.IsButtonPress(button, ControllingPlayer, true, out playerIndex))
                             {
-                                mi.OnButtonPress(playerIndex);
+                                menuInput.OnButtonPress(playerIndex);
                             }
                         }
-                        foreach (Keys key in mi.Keys)
+                        foreach (Keys key in menuInput.Keys)
                         {
                             if (input.IsKeyPress(key, ControllingPlayer, true, out playerIndex))
                             {
-                                mi.OnButtonPress(playerIndex);
+                                menuInput.OnButtonPress(playerIndex);
                             }
                         }
                         Keys k;
-                        foreach (InputAction action in mi.Actions)
+                        foreach (InputAction action in menuInput.Actions)
                         {
                             k = DLCInputManager.Instance.GetBinding(action).Key;
                             // Keys already handled by the key loop are skipped, so a bound key
                             // that is also listed does not fire twice.
-                            if (!mi.Keys.Contains(k) && input.IsKeyPress(k, ControllingPlayer, true, out playerIndex))
+                            if (!menuInput.Keys.Contains(k) && input.IsKeyPress(k, ControllingPlayer, true, out playerIndex))
                             {
-                                mi.OnButtonPress(playerIndex);
+                                menuInput.OnButtonPress(playerIndex);
                             }
                         }
                     }

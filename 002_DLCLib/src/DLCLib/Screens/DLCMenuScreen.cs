@@ -151,41 +151,41 @@ namespace DLCLib.Screens
 
             if (isInputEnabled)
             {
-                foreach (MenuInput input2 in menuInputs)
+                foreach (MenuInput menuInput in menuInputs)
                 {
-                    if (input2 != null)
+                    if (menuInput != null)
                     {
-                        foreach (Buttons button in input2.Buttons)
+                        foreach (Buttons button in menuInput.Buttons)
                         {
                             if (input.IsButtonPress(button, ControllingPlayer, true, out playerIndex))
                             {
-                                input2.OnButtonPress(playerIndex);
+                                menuInput.OnButtonPress(playerIndex);
                                 // Records the last device used, so the rest of the UI can follow
                                 // it.
                                 DLCInputManager.Instance.IsUsingGamepad = true;
                             }
                         }
 
-                        foreach (Keys key in input2.Keys)
+                        foreach (Keys key in menuInput.Keys)
                         {
                             if (input.IsKeyPress(key, ControllingPlayer, true, out playerIndex))
                             {
-                                input2.OnButtonPress(playerIndex);
+                                menuInput.OnButtonPress(playerIndex);
                                 DLCInputManager.Instance.IsUsingGamepad = false;
                             }
                         }
 
-                        foreach (InputAction action in input2.Actions)
+                        foreach (InputAction action in menuInput.Actions)
                         {
                             Keys key = DLCInputManager.Instance.GetBinding(action).Key;
 
                             // Skips bound keys that are already in Keys, so one press does not
                             // call OnButtonPress twice.
-                            if (!input2.Keys.Contains(key))
+                            if (!menuInput.Keys.Contains(key))
                             {
                                 if (input.IsKeyPress(key, ControllingPlayer, true, out playerIndex))
                                 {
-                                    input2.OnButtonPress(playerIndex);
+                                    menuInput.OnButtonPress(playerIndex);
                                     DLCInputManager.Instance.IsUsingGamepad = false;
                                 }
                             }
