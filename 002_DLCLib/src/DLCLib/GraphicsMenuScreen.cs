@@ -192,12 +192,12 @@ namespace DLCLib
 
         protected float GetHorizontalPad(int index)
         {
-            // With four entries, num is 0.5, 0.375, 0.25 and 0.125 for indices 0 to 3. At
+            // With four entries, offset is 0.5, 0.375, 0.25 and 0.125 for indices 0 to 3. At
             // TransitionPosition 1, index 0 gets 0.25 × -1600 = -400 and index 3 gets about 0.766
             // × -1600 ≈ -1225. At TransitionPosition 0 every pad clamps to 0.
-            double num = 0.5f - index / (float)dlcMenuEntries.Count * 0.5f;
+            float offset = 0.5f - index / (float)dlcMenuEntries.Count * 0.5f;
 
-            return (MathHelper.Clamp(PowerCurve(TransitionPosition - (float)num), 0, 1) * -1600);
+            return (MathHelper.Clamp(PowerCurve(TransitionPosition - offset), 0, 1) * -1600);
         }
 
         private float PowerCurve(float value)
