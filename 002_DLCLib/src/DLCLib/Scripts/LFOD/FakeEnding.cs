@@ -165,28 +165,28 @@ namespace DLCLib.Scripts.LFOD
                 // gives 19, tick 7 gives 15, ticks 10 to 14 give 5, tick 15 gives 8 and tick 20
                 // gives 31. As ticks increase, the number rises, falls, holds at 5, then rises
                 // again.
-                int num = 0;
+                int queuePosition = 0;
                 if (ticknum > 14)
                 {
-                    num = (int)Math.Pow(1.2, ticknum);
+                    queuePosition = (int)Math.Pow(1.2, ticknum);
                 }
                 else if (ticknum > 10)
                 {
-                    num = (int)Math.Pow(1.2, 14);
+                    queuePosition = (int)Math.Pow(1.2, 14);
                 }
                 else if (ticknum > 6)
                 {
-                    num = (int)Math.Pow(1.2, 14 + (10 - ticknum));
+                    queuePosition = (int)Math.Pow(1.2, 14 + (10 - ticknum));
                 }
                 else
                 {
-                    num = (int)Math.Pow(1.2, ticknum+12);
+                    queuePosition = (int)Math.Pow(1.2, ticknum+12);
                 }
 
                
-               num = num - 7;
+               queuePosition = queuePosition - 7;
 
-                return string.Format("Waiting for available slot. Position in queue: {0}", num); }
+                return string.Format("Waiting for available slot. Position in queue: {0}", queuePosition); }
             );
 
             DLCScreenManager.Instance.AddScreen(reconnectingScreen, DLCScreenManager.Instance.GetControllingPlayer());
