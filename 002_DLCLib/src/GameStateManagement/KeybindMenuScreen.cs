@@ -268,7 +268,7 @@ namespace GameStateManagement
 
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
-            double elapsed = (double)gameTime.ElapsedGameTime.TotalSeconds;
+            double elapsed = gameTime.ElapsedGameTime.TotalSeconds;
 
             // Layout is rebuilt every frame because the horizontal pads depend on the current
             // TransitionPosition.
