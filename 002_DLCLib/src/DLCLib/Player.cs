@@ -911,10 +911,10 @@ namespace DLCLib
                     // super ignorant way to detect if its the anvil NPC who can't get hurt
                     if (!isNPC || isTroll || isShopkeep)
                     {
-                        bool btoll = this.physicsObject.Position.X > objB.Position.X;
+                        bool targetIsLeft = this.physicsObject.Position.X > objB.Position.X;
                         // Knocks the target away from the player and upward; after Normalize this
                         // is about (±0.707, −0.707).
-                        Vector2 direction = new Vector2((btoll ? -1 : 1) * 0.5f, -0.5f);
+                        Vector2 direction = new Vector2((targetIsLeft ? -1 : 1) * 0.5f, -0.5f);
                         direction.Normalize();
                         ((DLCLib.Character.Mob)objB.Entity).TakeDamage(1, direction);
                     }
