@@ -14,20 +14,20 @@ namespace DLCLib
         /// </summary>
         public static string FitStringToWidth(SpriteFont font, string str, float maxWidth)
         {
-            string[] lines = str.Split(' ');
+            string[] words = str.Split(' ');
 
             float totalWidth = 0;
             int target = 0;
             float space = font.MeasureString(" ").X;
 
-            foreach (string line in lines)
+            foreach (string word in words)
             {
-                Vector2 vec = font.MeasureString(line);
-                if (line.Contains('\n'))
+                Vector2 vec = font.MeasureString(word);
+                if (word.Contains('\n'))
                 {
                     // A word holding a newline restarts the width count from that newline.
-                    int index = line.IndexOf('\n');
-                    string strsec = line.Substring(index);
+                    int index = word.IndexOf('\n');
+                    string strsec = word.Substring(index);
                     totalWidth = font.MeasureString(strsec).X;
                 }
                 else
@@ -43,7 +43,7 @@ namespace DLCLib
                     }
                 }
                 // The 1 is the space that Split removed.
-                target += line.Length + 1;
+                target += word.Length + 1;
             }
 
             return str;
