@@ -53,8 +53,8 @@ namespace DLCLib.Character
         public override bool OnCollision(PhysicsObject objA, PhysicsObject objB) {
             if (objB.Entity is Player) {
                 // The talk callout is placed one body height off the NPC's position in Y.
-                Vector2 ignorePos = objA.Position - new Vector2(0.0f, objA.Size.Y);
-                SceneManager.Instance.CurrentScene.HUDManager.CalloutHUD.ShowButtonCallout(ignorePos, Microsoft.Xna.Framework.Input.Buttons.X, InputAction.Action, "Talk");
+                Vector2 calloutPosition = objA.Position - new Vector2(0.0f, objA.Size.Y);
+                SceneManager.Instance.CurrentScene.HUDManager.CalloutHUD.ShowButtonCallout(calloutPosition, Microsoft.Xna.Framework.Input.Buttons.X, InputAction.Action, "Talk");
             }
 
             return (base.OnCollision(objA, objB));
