@@ -106,9 +106,9 @@ namespace DLCGame
             Components.Add(stopwatchComponent);
 
 			// Tweaker
-			List<string> directories = new List<string>();
-			directories.Add("DLCLib");
-			TweakMan.Instance.Initialize(this, directories);
+			List<string> assemblyNames = new List<string>();
+			assemblyNames.Add("DLCLib");
+			TweakMan.Instance.Initialize(this, assemblyNames);
 			TweakMan.Instance.Screen.DrawOrder = 1000;
 			Components.Add(TweakMan.Instance.Screen);
 
