@@ -16,8 +16,7 @@ namespace DLCLib
         {
             // The manifest is itself a content asset: a list of asset names loaded through the
             // given manager.
-            List<string> textureManifest = content.Load<List<string>>(fileName);
-            return textureManifest;
+            return content.Load<List<string>>(fileName);
         }
     }
    
