@@ -325,17 +325,17 @@ namespace DLCLib.Screens
         {
             // This relies on campaignEntries and campaignMenuEntries being in the same order,
             // which LoadContent keeps.
-            string selectedCampaign = campaignEntries[currentSelectionIndex];
+            string selectedCampaignName = campaignEntries[currentSelectionIndex];
 
             //Check if we need to show a message box
-            if (IsWarningMessageRequired(selectedCampaign))
+            if (IsWarningMessageRequired(selectedCampaignName))
             {
                 //Show a warning that the user has not played the original DLC Quest
                 ShowPlayDLCQFirstMessage();
             }
             else
             {
-                StartCampaign(selectedCampaign);
+                StartCampaign(selectedCampaignName);
             }
         }
 
